@@ -156,8 +156,8 @@ public class AdManager : MonoBehaviour
 
     public void OnPlayAwardedAdSuccAddBonusItem()
     {
-        ItemMgr.mInstance.AddItem((byte)ItemMgr.ItemType.ItemType_Magnet, 1);
-        ItemMgr.mInstance.AddItem((byte)ItemMgr.ItemType.ItemType_Hint, 1);
+        ItemMgr.mInstance.AddItem((byte)ItemId.Spin, 1);
+        ItemMgr.mInstance.AddItem((byte)ItemId.Laser, 1);
 
         EventMgr.FireEvent("IapSuccess",string.Empty);
 

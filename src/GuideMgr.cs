@@ -88,7 +88,7 @@ public class GuideMgr : MonoBehaviour
         }
     }
 
-    public static void ShowGuide(string guideName, GameObject targetObj, System.Action finishAction)
+    public static void ShowGuide(string guideName, GameObject targetObj = null, System.Action finishAction = null)
     {
         if (mInstance == null)
         {

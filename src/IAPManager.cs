@@ -92,7 +92,8 @@ public class IAPManager : MonoBehaviour
 
 	private void _BuyIAP(string iapID)
 	{
-
+		m_BlackMask.SetActive(true);
+		IOSIAPPluginUtil.PLBuy(iapID);
 	}
 
 	// A shop item has been successfuly purchased

@@ -8,13 +8,16 @@ public class IOSIAPPluginUtil
 {
 	public static void PLCreate(string[] productIdentifiers)
 	{
+		IAPNative.Create(productIdentifiers);
 	}
 
 	public static void PLBuy(string productIdentifier)
 	{
+		IAPNative.Buy(productIdentifier);
 	}
 
 	public static void PLRestoreIAP()
 	{
+		IAPNative.Restore();
 	}
 }

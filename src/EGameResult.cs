@@ -1,0 +1,6 @@
+public enum EGameResult
+{
+    NotYet,
+    Win,
+    Lose,
+}

@@ -1,0 +1,184 @@
+// Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api): a request loads at once; showing an ad
+// prints a line; an interstitial closes right after it shows; a rewarded video rewards, then closes.
+// After a show the ad is not loaded until the next LoadAd.
+using System;
+using UnityEngine;
+
+#pragma warning disable 67 // OnAdFailedToLoad is never raised: every request loads
+
+namespace GoogleMobileAds.Api
+{
+    public static class MobileAds
+    {
+        public static void Initialize(string appId)
+        {
+            Debug.Log("Ad: initialized");
+        }
+
+        // For the host's Reset (not SDK API): forget the rewarded singleton and its handlers, and the banner.
+        internal static void Reset()
+        {
+            RewardBasedVideoAd.sInstance = null;
+            BannerView.AnyShowing = false;
+        }
+    }
+
+    public class AdRequest
+    {
+        public class Builder
+        {
+            public AdRequest Build()
+            {
+                return new AdRequest();
+            }
+        }
+    }
+
+    public class AdSize
+    {
+        public static readonly AdSize SmartBanner = new AdSize();
+    }
+
+    public enum AdPosition
+    {
+        Bottom
+    }
+
+    public class AdFailedToLoadEventArgs : EventArgs
+    {
+        public string Message { get; set; }
+    }
+
+    public class Reward : EventArgs
+    {
+        public string Type { get; set; }
+        public double Amount { get; set; }
+    }
+
+    public class BannerView
+    {
+        // Whether a banner is on screen now (read by the host and tests).
+        public static bool AnyShowing { get; internal set; }
+
+        public event EventHandler<EventArgs> OnAdLoaded;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+
+        public BannerView(string adUnitId, AdSize adSize, AdPosition position)
+        {
+        }
+
+        public void LoadAd(AdRequest request)
+        {
+            OnAdLoaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Show()
+        {
+            AnyShowing = true;
+            Debug.Log("Ad: banner shown");
+        }
+
+        public void Hide()
+        {
+            AnyShowing = false;
+            Debug.Log("Ad: banner hidden");
+        }
+
+        public void Destroy()
+        {
+            AnyShowing = false;
+        }
+    }
+
+    public class InterstitialAd
+    {
+        bool mLoaded;
+
+        public event EventHandler<EventArgs> OnAdClosed;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+
+        public InterstitialAd(string adUnitId)
+        {
+        }
+
+        public void LoadAd(AdRequest request)
+        {
+            mLoaded = true;
+        }
+
+        public bool IsLoaded()
+        {
+            return mLoaded;
+        }
+
+        public void Show()
+        {
+            if (!mLoaded)
+            {
+                return;
+            }
+            mLoaded = false;
+            Debug.Log("Ad: interstitial shown");
+            Debug.Log("Ad: interstitial closed");
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Destroy()
+        {
+            mLoaded = false;
+        }
+    }
+
+    public class RewardBasedVideoAd
+    {
+        internal static RewardBasedVideoAd sInstance;
+        bool mLoaded;
+
+        public static RewardBasedVideoAd Instance
+        {
+            get
+            {
+                if (sInstance == null)
+                {
+                    sInstance = new RewardBasedVideoAd();
+                }
+                return sInstance;
+            }
+        }
+
+        public event EventHandler<EventArgs> OnAdLoaded;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+        public event EventHandler<EventArgs> OnAdOpening;
+        public event EventHandler<EventArgs> OnAdStarted;
+        public event EventHandler<Reward> OnAdRewarded;
+        public event EventHandler<EventArgs> OnAdClosed;
+        public event EventHandler<EventArgs> OnAdLeavingApplication;
+
+        public void LoadAd(AdRequest request, string adUnitId)
+        {
+            mLoaded = true;
+            OnAdLoaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        public bool IsLoaded()
+        {
+            return mLoaded;
+        }
+
+        public void Show()
+        {
+            if (!mLoaded)
+            {
+                return;
+            }
+            mLoaded = false;
+            Debug.Log("Ad: rewarded video shown");
+            OnAdOpening?.Invoke(this, EventArgs.Empty);
+            OnAdStarted?.Invoke(this, EventArgs.Empty);
+            Debug.Log("Ad: rewarded video rewarded");
+            OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
+            Debug.Log("Ad: rewarded video closed");
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}

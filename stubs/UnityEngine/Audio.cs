@@ -1,0 +1,83 @@
+// Stand-in for Unity's audio (AudioClip, AudioSource, Microphone): nothing is heard; sources print what
+// would play, and the microphone's clip carries the level the host sets (Host.micLevel).
+using System;
+
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+        bool mIsMicrophone;
+
+        public int samples { get; private set; }
+        public int channels { get; private set; }
+        public int frequency { get; private set; }
+        public float length { get { return (float)samples / frequency; } }
+
+        // A silent one-second placeholder clip.
+        internal AudioClip() : this("", 44100, 1, 44100, false) { }
+
+        internal AudioClip(string name, int samples, int channels, int frequency, bool isMicrophone)
+        {
+            this.name = name;
+            this.samples = samples;
+            this.channels = channels;
+            this.frequency = frequency;
+            mIsMicrophone = isMicrophone;
+        }
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip(name, lengthSamples, channels, frequency, false);
+        }
+
+        // Samples from offset on: silence, or for the microphone a tone whose peak is the host's mic level now.
+        public bool GetData(float[] data, int offset)
+        {
+            for (int i = 0; i < data.Length; i++)
+            {
+                int frame = (offset + i / channels) % 100;
+                data[i] = mIsMicrophone ? Host.micLevel * MathF.Cos(2 * MathF.PI * frame / 100) : 0;
+            }
+            return true;
+        }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1;
+        public bool loop { get; set; }
+        public bool isPlaying { get; private set; }
+
+        public void Play()
+        {
+            if (clip == null)
+                return;
+            isPlaying = true;
+            Console.WriteLine("Play music: " + clip.name);
+        }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1)
+        {
+            if (clip != null)
+                Console.WriteLine("Play sound: " + clip.name);
+        }
+
+        public void Stop()
+        {
+            if (!isPlaying)
+                return;
+            isPlaying = false;
+            Console.WriteLine("Stop music");
+        }
+    }
+
+    public static class Microphone
+    {
+        // A looping clip of lengthSec seconds fed by the host's microphone level.
+        public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
+        {
+            return new AudioClip("Microphone", lengthSec * frequency, 1, frequency, true);
+        }
+    }
+}

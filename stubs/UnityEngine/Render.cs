@@ -1,0 +1,110 @@
+// Stand-in for Unity's rendering side (Renderer, SpriteRenderer, MeshRenderer, LineRenderer, ParticleSystem,
+// Animator, TextMesh, GL, Shader, Material, UnityEngine.Rendering enums): components keep their state and
+// draw nothing.
+namespace UnityEngine.Rendering
+{
+    public enum BlendMode { Zero, One, DstColor, SrcColor, OneMinusDstColor, SrcAlpha, OneMinusSrcColor, DstAlpha, OneMinusDstAlpha, SrcAlphaSaturate, OneMinusSrcAlpha }
+    public enum CullMode { Off, Front, Back }
+    public enum CompareFunction { Disabled, Never, Less, Equal, LessEqual, Greater, NotEqual, GreaterEqual, Always }
+}
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        public bool enabled { get; set; } = true;
+        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+
+        // Centred on the transform: the sprite's world size times the transform's scale.
+        public override Bounds bounds
+        {
+            get
+            {
+                Vector3 size = sprite != null ? sprite.bounds.size : Vector3.zero;
+                Vector3 scale = transform.lossyScale;
+                return new Bounds(transform.position, new Vector3(size.x * System.Math.Abs(scale.x), size.y * System.Math.Abs(scale.y), 0.2f));
+            }
+        }
+    }
+
+    public class MeshRenderer : Renderer
+    {
+    }
+
+    public class LineRenderer : Renderer
+    {
+        Vector3[] mPositions = new Vector3[0];
+
+        public Color startColor { get; set; } = Color.white;
+        public Color endColor { get; set; } = Color.white;
+
+        public int positionCount
+        {
+            get { return mPositions.Length; }
+            set { System.Array.Resize(ref mPositions, value); }
+        }
+
+        public void SetPositions(Vector3[] positions)
+        {
+            System.Array.Copy(positions, mPositions, System.Math.Min(positions.Length, mPositions.Length));
+        }
+
+        public Vector3 GetPosition(int index) { return mPositions[index]; }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; } = true;
+
+        public void Play() { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+    }
+
+    public class Animator : Behaviour
+    {
+        // Not Unity API: the last state played or trigger set, for the host's display.
+        public string lastState { get; private set; } = "";
+
+        public void Play(string stateName) { lastState = stateName; }
+        public void SetTrigger(string name) { lastState = name; }
+    }
+
+    public class TextMesh : Component
+    {
+        public string text { get; set; } = "";
+        public Color color { get; set; } = Color.white;
+    }
+
+    public static class GL
+    {
+        public const int LINES = 1;
+
+        public static void PushMatrix() { }
+        public static void PopMatrix() { }
+        public static void LoadOrtho() { }
+        public static void Begin(int mode) { }
+        public static void End() { }
+        public static void Vertex3(float x, float y, float z) { }
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+    }
+
+    public class Material : Object
+    {
+        public Shader shader { get; set; }
+
+        public Material(Shader shader) { this.shader = shader; }
+
+        public void SetInt(string name, int value) { }
+        public bool SetPass(int pass) { return true; }
+    }
+}
