@@ -9,6 +9,8 @@ public static class Program
     {
         Scenes.RegisterAll();
         Scenes.Open((args.Length > 0) ? args[0] : "Start");
+        // One frame, so the first screen shows the scene after its Start as a device would
+        UnityEngine.Host.Step();
         string line;
         while ((line = Console.ReadLine()) != null)
         {

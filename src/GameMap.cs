@@ -29,6 +29,8 @@ public class GameMap : MonoBehaviour
     private string mMapName = string.Empty;
     private BallCenter mCenter = null;
     private bool mCollisionAlert = false;
+    // The editor's map (InitEmptyMap): RAND balls stay RAND, to be drawn when the game loads the map
+    private bool mKeepRandColor = false;
 
     void Update()
     {
@@ -56,13 +58,14 @@ public class GameMap : MonoBehaviour
         {
             snapshot.AddBall((string)balls[i]["id"], (EBallType)(int)balls[i]["type"], (EColorType)(int)balls[i]["color"]);
         }
-        // CreateANewBall turns a RAND colour into a random one
+        // CreateANewBall turns a RAND colour into a random one (not in the editor)
         RestoreFromSnapshot(snapshot);
     }
 
     public void InitEmptyMap(string mapName, Vector3 pos)
     {
         mMapName = mapName;
+        mKeepRandColor = true;
         CreateCenter(pos);
     }
 
@@ -148,7 +151,7 @@ public class GameMap : MonoBehaviour
             return null;
         }
 
-        if (colorType == EColorType.None)
+        if (colorType == EColorType.None && !mKeepRandColor)
         {
             colorType = (EColorType)Random.Range((int)EColorType.Yellow, (int)EColorType.Max);
         }

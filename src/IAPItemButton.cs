@@ -41,6 +41,7 @@ public class IAPItemButton : MonoBehaviour
 	
 	public void OnItemPriceUpdated(object param)
 	{
+		RefreshInfo();
 	}
 	
 	void RefreshInfo()

@@ -25,6 +25,8 @@ public class ShopMgr : MonoBehaviour
         {
             return;
         }
+        // A Show while open replaces the actions rather than hearing each purchase twice
+        mInstance.OnCloseBtn();
         mInstance.mSuccessAction = onSuccess;
         mInstance.mFailedAction = onFailed;
         mInstance.m_Panel.SetActive(true);

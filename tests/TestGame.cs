@@ -8,8 +8,9 @@ using Xunit;
 
 public static class TestGame
 {
-    // Boots the named scene as the start does; a restart keeps the save folder of the last boot
-    public static void Boot(string scene = "Start", bool restart = false)
+    // Boots the named scene as the start does; a restart keeps the save folder of the last boot;
+    // copyAssets runs it in a temp copy of Assets/, so that saved maps leave the repo's files alone
+    public static void Boot(string scene = "Start", bool restart = false, bool copyAssets = false)
     {
         string dir = AppContext.BaseDirectory;
         while (!Directory.Exists(Path.Combine(dir, "Assets", "Resources")))
@@ -17,11 +18,23 @@ public static class TestGame
             dir = Path.GetDirectoryName(dir);
         }
         Directory.SetCurrentDirectory(dir);
+        // The last boot's objects save into its own folder as they go (GlobalData.OnDestroy)
+        Host.Reset();
         if (!restart)
         {
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory("ballgame").FullName);
         }
-        Host.Reset();
+        if (copyAssets)
+        {
+            string tmp = Directory.CreateTempSubdirectory("ballgame-assets").FullName;
+            foreach (string file in Directory.GetFiles(Path.Combine(dir, "Assets"), "*", SearchOption.AllDirectories))
+            {
+                string to = Path.Combine(tmp, Path.GetRelativePath(dir, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(file, to);
+            }
+            Directory.SetCurrentDirectory(tmp);
+        }
         UnityEngine.Random.InitState(7);
         Scenes.RegisterAll();
         Scenes.Open(scene);
