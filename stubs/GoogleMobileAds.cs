@@ -51,8 +51,6 @@ namespace GoogleMobileAds.Api
 
     public class Reward : EventArgs
     {
-        public string Type { get; set; }
-        public double Amount { get; set; }
     }
 
     public class BannerView
@@ -176,7 +174,7 @@ namespace GoogleMobileAds.Api
             OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdStarted?.Invoke(this, EventArgs.Empty);
             Debug.Log("Ad: rewarded video rewarded");
-            OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
+            OnAdRewarded?.Invoke(this, new Reward());
             Debug.Log("Ad: rewarded video closed");
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }

@@ -10,24 +10,16 @@ namespace UnityEngine
 
         public int samples { get; private set; }
         public int channels { get; private set; }
-        public int frequency { get; private set; }
-        public float length { get { return (float)samples / frequency; } }
 
         // A silent one-second placeholder clip.
-        internal AudioClip() : this("", 44100, 1, 44100, false) { }
+        internal AudioClip() : this("", 44100, 1, false) { }
 
-        internal AudioClip(string name, int samples, int channels, int frequency, bool isMicrophone)
+        internal AudioClip(string name, int samples, int channels, bool isMicrophone)
         {
             this.name = name;
             this.samples = samples;
             this.channels = channels;
-            this.frequency = frequency;
             mIsMicrophone = isMicrophone;
-        }
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip(name, lengthSamples, channels, frequency, false);
         }
 
         // Samples from offset on: silence, or for the microphone a tone whose peak is the host's mic level now.
@@ -44,19 +36,6 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1;
-        public bool loop { get; set; }
-        public bool isPlaying { get; private set; }
-
-        public void Play()
-        {
-            if (clip == null)
-                return;
-            isPlaying = true;
-            Console.WriteLine("Play music: " + clip.name);
-        }
-
         public void PlayOneShot(AudioClip clip, float volumeScale = 1)
         {
             if (clip != null)
@@ -65,10 +44,7 @@ namespace UnityEngine
 
         public void Stop()
         {
-            if (!isPlaying)
-                return;
-            isPlaying = false;
-            Console.WriteLine("Stop music");
+            Debug.Log("Stop sound: " + gameObject.name);
         }
     }
 
@@ -77,7 +53,7 @@ namespace UnityEngine
         // A looping clip of lengthSec seconds fed by the host's microphone level.
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
         {
-            return new AudioClip("Microphone", lengthSec * frequency, 1, frequency, true);
+            return new AudioClip("Microphone", lengthSec * frequency, 1, true);
         }
     }
 }

@@ -53,8 +53,6 @@ namespace UnityEngine
 
         public static void RegisterScene(string name, Action build) { sScenes[name] = build; }
 
-        public static void RegisterResource(string resourcePath, Object asset) { sResources[resourcePath] = asset; }
-
         // An asset: gets no messages, survives scene loads; Resources.Load(resourcePath) returns it.
         public static GameObject CreatePrefab(string resourcePath, string name)
         {

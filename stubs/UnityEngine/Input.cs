@@ -12,32 +12,26 @@ namespace UnityEngine
     {
         public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
         public TouchPhase phase;
     }
 
     public static class Input
     {
         static readonly bool[] sHeld = new bool[3], sDown = new bool[3], sUp = new bool[3];
-        static HashSet<string> sHeldButtons = new HashSet<string>(), sDownButtons = new HashSet<string>(),
-            sUpButtons = new HashSet<string>();
+        static HashSet<string> sHeldButtons = new HashSet<string>(), sUpButtons = new HashSet<string>();
 
         public static Vector3 mousePosition => Host.mousePosition;
         public static int touchCount => 0;
 
         public static Touch GetTouch(int index) => default;
 
-        public static bool GetMouseButton(int button) => sHeld[button];
         public static bool GetMouseButtonDown(int button) => sDown[button];
         public static bool GetMouseButtonUp(int button) => sUp[button];
 
         public static bool GetButton(string buttonName) => sHeldButtons.Contains(buttonName);
-        public static bool GetButtonDown(string buttonName) => sDownButtons.Contains(buttonName);
         public static bool GetButtonUp(string buttonName) => sUpButtons.Contains(buttonName);
 
         // A key is the virtual button of the same name ("Escape").
-        public static bool GetKey(KeyCode key) => GetButton(key.ToString());
-        public static bool GetKeyDown(KeyCode key) => GetButtonDown(key.ToString());
         public static bool GetKeyUp(KeyCode key) => GetButtonUp(key.ToString());
 
         // Turns the device state into this frame's held state and press/release edges.
@@ -49,8 +43,6 @@ namespace UnityEngine
                 sUp[i] = !Host.sMouse[i] && sHeld[i];
                 sHeld[i] = Host.sMouse[i];
             }
-            sDownButtons = new HashSet<string>(Host.sButtons);
-            sDownButtons.ExceptWith(sHeldButtons);
             sUpButtons = new HashSet<string>(sHeldButtons);
             sUpButtons.ExceptWith(Host.sButtons);
             sHeldButtons = new HashSet<string>(Host.sButtons);

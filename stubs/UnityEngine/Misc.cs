@@ -12,9 +12,6 @@ namespace UnityEngine
 
         public static float timeScale { get; set; } = 1;
         public static float deltaTime => sDeltaTime;
-        public static float unscaledDeltaTime => 1f / 60;
-        public static float time => (float)Host.sTime;
-        public static int frameCount => Host.sFrame;
     }
 
     public static class Random
@@ -22,8 +19,6 @@ namespace UnityEngine
         static System.Random sRandom = new System.Random();
 
         public static void InitState(int seed) { sRandom = new System.Random(seed); }
-
-        public static float value => (float)sRandom.NextDouble();
 
         // max exclusive
         public static int Range(int min, int max) => max > min ? sRandom.Next(min, max) : min;
@@ -125,20 +120,9 @@ namespace UnityEngine
     }
 
     [AttributeUsage(AttributeTargets.Field)]
-    public class SerializeField : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
     public class TooltipAttribute : Attribute
     {
         public TooltipAttribute(string tooltip) { }
-    }
-
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class HeaderAttribute : Attribute
-    {
-        public HeaderAttribute(string header) { }
     }
 
     // AddComponent adds the required component first when the object lacks it.

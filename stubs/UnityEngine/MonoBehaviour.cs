@@ -106,10 +106,5 @@ namespace UnityEngine
         {
             Host.sInvokes.RemoveAll(i => i.owner == (object)this && i.method == methodName);
         }
-
-        public void CancelInvoke()
-        {
-            Host.sInvokes.RemoveAll(i => i.owner == (object)this);
-        }
     }
 }

@@ -18,8 +18,6 @@ namespace UnityEngine
         public virtual string name { get => mName; set => mName = value; }
         public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() => mId;
-
         public static implicit operator bool(Object o) => !(o is null) && !o.mDestroyed;
 
         // Like Unity: a destroyed object compares equal to null.
@@ -38,7 +36,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object o) => (o == null || o is Object) && this == (o as Object);
         public override int GetHashCode() => mId;
-        public override string ToString() => name + " (" + GetType().FullName + ")";
 
         // A copy of a GameObject's tree (see Host.Clone); for a component, its copy in the copied tree.
         public static Object Instantiate(Object original)
@@ -174,12 +171,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default;
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             List<T> list = new List<T>();
@@ -232,13 +223,7 @@ namespace UnityEngine
         public override string name { get => gameObject.name; set => gameObject.name = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) =>
-            gameObject.SendMessage(methodName, value, options);
     }
 
     public class Behaviour : Component

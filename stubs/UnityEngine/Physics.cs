@@ -21,11 +21,6 @@ namespace UnityEngine
             return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(sNames, layerName);
         }
 
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < sNames.Length ? sNames[layer] : "";
-        }
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;
@@ -67,7 +62,7 @@ namespace UnityEngine
         // First contact of a sphere of the given radius (0: a ray) moving from origin along the unit
         // direction dir: distance along dir, or 0 when it overlaps at the start. A ray starting inside
         // never hits (as in Unity).
-        internal abstract bool Cast(Vector3 origin, Vector3 dir, float radius, float maxDistance, out float distance, out Vector3 normal);
+        internal abstract bool Cast(Vector3 origin, Vector3 dir, float radius, float maxDistance, out float distance);
     }
 
     public class SphereCollider : Collider
@@ -103,7 +98,7 @@ namespace UnityEngine
             return d.magnitude <= r ? position : c + d.normalized * r;
         }
 
-        internal override bool Cast(Vector3 origin, Vector3 dir, float radius, float maxDistance, out float distance, out Vector3 normal)
+        internal override bool Cast(Vector3 origin, Vector3 dir, float radius, float maxDistance, out float distance)
         {
             Vector3 c = WorldCenter;
             float rr = WorldRadius + radius;
@@ -111,17 +106,13 @@ namespace UnityEngine
             float b = Vector3.Dot(oc, dir);
             float cc = Vector3.Dot(oc, oc) - rr * rr;
             distance = 0;
-            normal = -dir;
             if (cc <= 0)
                 return radius > 0;
             float disc = b * b - cc;
             if (disc < 0)
                 return false;
             distance = -b - MathF.Sqrt(disc);
-            if (distance < 0)
-                return false;
-            normal = (origin + dir * distance - c).normalized;
-            return true;
+            return distance >= 0;
         }
     }
 
@@ -162,10 +153,9 @@ namespace UnityEngine
             return p;
         }
 
-        internal override bool Cast(Vector3 origin, Vector3 dir, float radius, float maxDistance, out float distance, out Vector3 normal)
+        internal override bool Cast(Vector3 origin, Vector3 dir, float radius, float maxDistance, out float distance)
         {
             distance = 0;
-            normal = -dir;
             if (radius > 0)
             {
                 // Sphere tracing against the exact distance to the box.
@@ -175,11 +165,7 @@ namespace UnityEngine
                     Vector3 q = ClosestPoint(p);
                     float gap = (p - q).magnitude - radius;
                     if (gap <= 1e-5f)
-                    {
-                        if (distance > 0)
-                            normal = (p - q).normalized;
                         return true;
-                    }
                     distance += gap;
                 }
                 return false;
@@ -204,11 +190,7 @@ namespace UnityEngine
                     t1 = t2;
                     t2 = tmp;
                 }
-                if (t1 > tMin)
-                {
-                    tMin = t1;
-                    normal = d > 0 ? -u[i] : u[i];
-                }
+                tMin = Math.Max(tMin, t1);
                 tMax = Math.Min(tMax, t2);
             }
             distance = tMin;
@@ -274,11 +256,11 @@ namespace UnityEngine
             {
                 if ((layerMask & (1 << c.gameObject.layer)) == 0)
                     continue;
-                if (c.Cast(origin, dir, radius, maxDistance, out float distance, out Vector3 normal) && distance <= maxDistance)
+                if (c.Cast(origin, dir, radius, maxDistance, out float distance) && distance <= maxDistance)
                 {
                     Vector3 centre = origin + dir * distance;
                     Vector3 point = radius > 0 ? c.ClosestPoint(centre) : centre;
-                    hits.Add(new RaycastHit { collider = c, distance = distance, normal = normal, point = point });
+                    hits.Add(new RaycastHit { collider = c, distance = distance, point = point });
                 }
             }
             hits.Sort((a, b) => a.distance.CompareTo(b.distance));

@@ -13,7 +13,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
     public class SpriteRenderer : Renderer
@@ -22,7 +21,7 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
 
         // Centred on the transform: the sprite's world size times the transform's scale.
-        public override Bounds bounds
+        public Bounds bounds
         {
             get
             {
@@ -60,25 +59,18 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; } = true;
-
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Stop() { }
     }
 
     public class Animator : Behaviour
     {
-        // Not Unity API: the last state played or trigger set, for the host's display.
-        public string lastState { get; private set; } = "";
-
-        public void Play(string stateName) { lastState = stateName; }
-        public void SetTrigger(string name) { lastState = name; }
+        public void Play(string stateName) { }
+        public void SetTrigger(string name) { }
     }
 
     public class TextMesh : Component
     {
         public string text { get; set; } = "";
-        public Color color { get; set; } = Color.white;
     }
 
     public static class GL
@@ -100,9 +92,7 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader { get; set; }
-
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
 
         public void SetInt(string name, int value) { }
         public bool SetPass(int pass) { return true; }

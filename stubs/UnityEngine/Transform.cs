@@ -14,7 +14,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => mLocalPosition; set => mLocalPosition = value; }
         public Quaternion localRotation { get => mLocalRotation; set => mLocalRotation = value.Normalized(); }
         public Vector3 localScale { get => mLocalScale; set => mLocalScale = value; }
-        public Vector3 localEulerAngles { get => mLocalRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public Vector3 position
         {
@@ -28,13 +27,9 @@ namespace UnityEngine
             set => localRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value;
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-
         // The product of the scales up the chain (rotations ignored).
         public Vector3 lossyScale => mParent == null ? mLocalScale : Vector3.Scale(mParent.lossyScale, mLocalScale);
 
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
         public Vector3 forward => rotation * Vector3.forward;
 
         public Transform parent { get => mParent; set => SetParent(value, true); }
@@ -57,8 +52,6 @@ namespace UnityEngine
             }
             return t;
         }
-
-        public void SetParent(Transform p) { SetParent(p, true); }
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
@@ -85,8 +78,6 @@ namespace UnityEngine
             localRotation = mLocalRotation * Quaternion.Euler(xAngle, yAngle, zAngle);
         }
 
-        public void Rotate(Vector3 eulers) { Rotate(eulers.x, eulers.y, eulers.z); }
-
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 q = mLocalPosition + mLocalRotation * Vector3.Scale(mLocalScale, p);
@@ -100,8 +91,6 @@ namespace UnityEngine
             Vector3 q = mParent == null ? p : mParent.InverseTransformPoint(p);
             return Div(Quaternion.Inverse(mLocalRotation) * (q - mLocalPosition), mLocalScale);
         }
-
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
 
         static Vector3 Div(Vector3 a, Vector3 b) =>
             new Vector3(b.x == 0 ? 0 : a.x / b.x, b.y == 0 ? 0 : a.y / b.y, b.z == 0 ? 0 : a.z / b.z);
@@ -122,11 +111,7 @@ namespace UnityEngine
 
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 
-        public Vector2 anchoredPosition
-        {
-            get => localPosition;
-            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
-        }
+        public Vector2 anchoredPosition => localPosition;
 
         // Bottom-left, top-left, top-right, bottom-right, in world space.
         public void GetWorldCorners(Vector3[] corners)

@@ -12,7 +12,6 @@ namespace UnityEngine.Events
         List<UnityAction> mListeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { mListeners.Add(call); }
-        public void RemoveAllListeners() { mListeners.Clear(); }
 
         public void Invoke()
         {
@@ -93,11 +92,9 @@ namespace UnityEngine.UI
         public class OptionData
         {
             public string text { get; set; }
-            public Sprite image { get; set; }
 
-            public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
+            public OptionData(string text, Sprite image) { this.text = text; }
         }
 
         int mValue;
