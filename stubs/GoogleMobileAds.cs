@@ -88,10 +88,32 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class InterstitialAd
+    // What the interstitial and the rewarded video share: loaded by a request, spent by a show.
+    public class LoadableAd
     {
         bool mLoaded;
 
+        public bool IsLoaded()
+        {
+            return mLoaded;
+        }
+
+        protected void SetLoaded()
+        {
+            mLoaded = true;
+        }
+
+        // True once per load: the show goes ahead and the ad is spent.
+        protected bool Spend()
+        {
+            bool loaded = mLoaded;
+            mLoaded = false;
+            return loaded;
+        }
+    }
+
+    public class InterstitialAd : LoadableAd
+    {
         public event EventHandler<EventArgs> OnAdClosed;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
@@ -101,21 +123,15 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            mLoaded = true;
-        }
-
-        public bool IsLoaded()
-        {
-            return mLoaded;
+            SetLoaded();
         }
 
         public void Show()
         {
-            if (!mLoaded)
+            if (!Spend())
             {
                 return;
             }
-            mLoaded = false;
             Debug.Log("Ad: interstitial shown");
             Debug.Log("Ad: interstitial closed");
             OnAdClosed?.Invoke(this, EventArgs.Empty);
@@ -123,14 +139,13 @@ namespace GoogleMobileAds.Api
 
         public void Destroy()
         {
-            mLoaded = false;
+            Spend();
         }
     }
 
-    public class RewardBasedVideoAd
+    public class RewardBasedVideoAd : LoadableAd
     {
         internal static RewardBasedVideoAd sInstance;
-        bool mLoaded;
 
         public static RewardBasedVideoAd Instance
         {
@@ -154,22 +169,16 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
-            mLoaded = true;
+            SetLoaded();
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
-        }
-
-        public bool IsLoaded()
-        {
-            return mLoaded;
         }
 
         public void Show()
         {
-            if (!mLoaded)
+            if (!Spend())
             {
                 return;
             }
-            mLoaded = false;
             Debug.Log("Ad: rewarded video shown");
             OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdStarted?.Invoke(this, EventArgs.Empty);
