@@ -182,7 +182,7 @@ public static class Commands
         return (parent != null) ? parent.name + "/" + go.name : go.name;
     }
 
-    // What is shown: scene and states, texts and level icons on screen, the map's centre and balls, the
+    // What is shown: scene and states, texts, sliders and level icons on screen, the map's centre and balls, the
     // shooter's queue, the buttons one can press
     public static void PrintScreen()
     {
@@ -244,6 +244,11 @@ public static class Commands
             if (!string.IsNullOrEmpty(s) && !iconNumber && OnScreen(go.transform.position))
             {
                 Console.WriteLine("text " + PathOf(go) + " \"" + s.Replace("\n", "\\n") + "\"" + At(go.transform.position));
+            }
+            Slider slider = go.GetComponent<Slider>();
+            if (slider != null && OnScreen(go.transform.position))
+            {
+                Console.WriteLine("slider " + PathOf(go) + " " + slider.value.ToString("0.00", CultureInfo.InvariantCulture) + At(go.transform.position));
             }
             LevelIcon icon = go.GetComponent<LevelIcon>();
             if (icon != null && OnScreen(go.transform.position))

@@ -9,7 +9,9 @@ public static class Program
     {
         Scenes.RegisterAll();
         Scenes.Open((args.Length > 0) ? args[0] : "Start");
-        // One frame, so the first screen shows the scene after its Start as a device would
+        // Two frames: in the first the boot asks for its next scene, which is built at the frame's end, so its
+        // Starts run in the second; the first screen then shows it as a device would
+        UnityEngine.Host.Step();
         UnityEngine.Host.Step();
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -27,5 +29,7 @@ public static class Program
                 Console.WriteLine("Error: " + e);
             }
         }
+        // As the engine's quit: every live object is disabled and destroyed, so what the game saves on its way out is saved
+        UnityEngine.Host.Reset();
     }
 }
