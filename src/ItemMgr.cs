@@ -232,7 +232,7 @@ public class ItemMgr : MonoBehaviour
     {
         mItemDataMap.Clear();
 
-        // An empty saved string means a first run: the player gets 3 ExtraShoot and 3 BounceBall,
+        // An empty saved string means a first run: the player gets 3 Spin and 3 Laser,
         // which AddItem then saves.
         string itemData = CryptoPrefs.GetString("ItemData", string.Empty);
         if (itemData == string.Empty)

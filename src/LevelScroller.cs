@@ -63,6 +63,7 @@ public class LevelScroller : MonoBehaviour
 		v3Tmp.y = Mathf.Max( v3Tmp.y, m_LevelIconRoot_MinY );
 		m_LevelIconRoot.transform.localPosition = v3Tmp;
 		UpdateBgPos();
+		AutoScrollToLevel(GlobalData.sCurPassedLevel);
 	}
 	
 	private float Lerp(float min, float max, float t)

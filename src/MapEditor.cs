@@ -178,6 +178,7 @@ public class MapEditor : MonoBehaviour {
                 EColorType colortype = mHoldingNewBall.GetComponent<Ball>().mColorType;
 
                 mMap.CreateANewBall(balltype, colortype, layer, horizon, vertical);
+                UpdateColorCount();
             }
 
             // The held ball is destroyed whether or not a ball was placed, so one click always
@@ -327,15 +328,13 @@ public class MapEditor : MonoBehaviour {
                 Debug.LogError("No map id of " + mapName + " in Level.Xml. Add to Level.Xml first");
                 return;
             }
-            // Stored before the file check, so a rejected name can still leave the level data
-            // changed, while the map stays as it was.
-            mCurLevelData = StaticDataMgr.mInstance.mLevelDataMap[mCurLevelID];
 
             string path = "Assets/Resources/Map/" + mapName + ".bytes";
             if (File.Exists(path)) {
                 Debug.LogError("Name already exists");
                 return;
             }
+            mCurLevelData = StaticDataMgr.mInstance.mLevelDataMap[mCurLevelID];
 
             // CreateEmptyMap already calls UpdateColorCount; this second call repeats it with the
             // same result.
@@ -542,6 +541,8 @@ public class MapEditor : MonoBehaviour {
             // step at a time; with an empty list nothing happens.
             MapSnapshot snapshot = mSnapshotList[mSnapshotList.Count - 1];
             mMap.RestoreFromSnapshot(snapshot);
+            UpdateColorCount();
+            mDirty = true;
             mSnapshotList.Remove(snapshot);
         }
     }

@@ -85,14 +85,20 @@ public class MapEditorTests
     [Fact]
     public void UndoWalksBackOneStepAndKeepsTwenty()
     {
-        TestGame.Boot("MapEditor");
+        TestGame.Boot("MapEditor", copyAssets: true);
         TestGame.Run("wait 0.1");
         Open("1");
         string loaded = Balls();
-        TestGame.Run("tap 410 640", "key Delete");
-        Assert.Equal(5, TestGame.Find<GameMap>().GetBallCount());
-        TestGame.Run("key Undo");
+        MapEditor editor = TestGame.Find<MapEditor>();
+        // a third colour, saved, then undone: two colours again, and unsaved
+        editor.m_ColorTypeDropdown.value = (int)EColorType.Yellow;
+        TestGame.Run("tap 410 640", "key ChangeColor", "key Save", "wait 0.1");
+        Assert.Contains("<color=red> 3", editor.m_CurColorCount.text);
+        Assert.False(editor.m_DirtySign.activeSelf);
+        TestGame.Run("key Undo", "wait 0.1");
         Assert.Equal(loaded, Balls());
+        Assert.DoesNotContain("red", editor.m_CurColorCount.text);
+        Assert.True(editor.m_DirtySign.activeSelf);
         // 21 steps: the first (the loaded map) falls out
         TestGame.Run("press MapEditor.OnSelectAllBtn");
         for (int i = 0; i < 21; ++i)

@@ -72,6 +72,9 @@ public class MenuTests
         Menu_Level menu = TestGame.Find<Menu_Level>();
         Assert.Equal((passed * stars).ToString(), menu.m_StarCountText.text);
         Assert.Equal(passed + 1, menu.m_CurLevelGlow.transform.parent.GetComponent<LevelIcon>().levelNumber);
+        // the map opened from the boot has scrolled to the next level
+        float y = Camera.main.WorldToScreenPoint(Icon(passed + 1).transform.position).y;
+        Assert.InRange(y, 0, Screen.height);
         TextMesh need = TestGame.Find<LevelSplitLine>().m_StarCountText;
         Assert.Equal(starsNeeded, need.gameObject.activeSelf ? need.text : null);
     }
