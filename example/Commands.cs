@@ -82,8 +82,8 @@ public static class Commands
         return true;
     }
 
-    // Clicks the live button wired to Type.Method. An arg is passed to a method that takes one;
-    // otherwise it picks, among several such buttons, the one whose object has that name.
+    // Clicks the live button wired to Type.Method; an arg picks, among several such buttons, the one whose
+    // object has that name.
     static void Press(string key, string arg)
     {
         List<Scenes.ButtonWire> wires = Scenes.sButtons.FindAll(w => w.mKey == key && w.mButton != null);
@@ -93,7 +93,7 @@ public static class Commands
             return;
         }
         Scenes.ButtonWire wire = wires.Find(w => w.mButton.gameObject.activeInHierarchy
-            && (arg == null || w.mMethod.GetParameters().Length > 0 || w.mButton.gameObject.name == arg));
+            && (arg == null || w.mButton.gameObject.name == arg));
         if (wire == null)
         {
             Console.WriteLine("press: " + key + " is not active");
@@ -104,15 +104,7 @@ public static class Commands
             Console.WriteLine("press: " + key + " is not interactable");
             return;
         }
-        if (wire.mMethod.GetParameters().Length > 0)
-        {
-            Type type = wire.mMethod.GetParameters()[0].ParameterType;
-            wire.mMethod.Invoke(wire.mTarget, new object[] { Convert.ChangeType(arg ?? string.Empty, type, CultureInfo.InvariantCulture) });
-        }
-        else
-        {
-            wire.mButton.onClick.Invoke();
-        }
+        wire.mButton.onClick.Invoke();
         Host.Step();
     }
 
@@ -187,7 +179,7 @@ public static class Commands
     public static void PrintScreen()
     {
         List<GameObject> live = new List<GameObject>(Host.AllObjects).FindAll(go => go != null && go.activeInHierarchy);
-        StringBuilder head = new StringBuilder("scene " + Scenes.sCurrent);
+        StringBuilder head = new StringBuilder("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         foreach (GameObject go in live)
         {
             if (go.GetComponent<LogicStateMachine>() == null)

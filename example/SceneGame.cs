@@ -6,7 +6,6 @@ public static partial class Scenes
 {
     static void BuildGame()
     {
-        sCurrent = "Game";
         MainCamera();
 
         // The level's background (GS_Ready puts a copy of SceneBg/<mMapName> under it)

@@ -9,7 +9,6 @@ public static partial class Scenes
 
     static void BuildMenu()
     {
-        sCurrent = "Menu";
         MainCamera();
 
         // UI roots of the two states; MenuMgr hides both, each state shows its own

@@ -14,19 +14,13 @@ public static partial class Scenes
     {
         public string mKey;
         public Button mButton;
-        public Component mTarget;
-        public MethodInfo mMethod;
     }
 
     public static List<ButtonWire> sButtons = new List<ButtonWire>();
 
-    // Name of the scene built last
-    public static string sCurrent = string.Empty;
-
     public static void RegisterAll()
     {
         sButtons.Clear();
-        sCurrent = string.Empty;
         CreatePrefabs();
         Host.RegisterScene("Start", BuildStart);
         Host.RegisterScene("Menu", BuildMenu);
@@ -107,11 +101,8 @@ public static partial class Scenes
         }
         Button button = go.AddComponent<Button>();
         MethodInfo info = target.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance);
-        if (info.GetParameters().Length == 0)
-        {
-            button.onClick.AddListener((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), target, info));
-        }
-        sButtons.Add(new ButtonWire { mKey = target.GetType().Name + "." + method, mButton = button, mTarget = target, mMethod = info });
+        button.onClick.AddListener((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), target, info));
+        sButtons.Add(new ButtonWire { mKey = target.GetType().Name + "." + method, mButton = button });
         return button;
     }
 
@@ -167,7 +158,6 @@ public static partial class Scenes
     {
         GameObject go = Obj("Main Camera", null, 0, 0, -10);
         Camera cam = go.AddComponent<Camera>();
-        cam.orthographic = true;
         cam.orthographicSize = 6.4f;
     }
 
@@ -195,7 +185,6 @@ public static partial class Scenes
     //--------------------------------------------------------------------------------------------
     static void BuildStart()
     {
-        sCurrent = "Start";
         // First, since its Start loads the tables the others read in theirs
         Keep("GlobalData").AddComponent<GlobalData>();
         Keep("AdManager").AddComponent<AdManager>();
@@ -241,7 +230,6 @@ public static partial class Scenes
     //--------------------------------------------------------------------------------------------
     static void BuildMapEditor()
     {
-        sCurrent = "MapEditor";
         MainCamera();
         Transform ui = Canvas("EditorUI", null).transform;
 

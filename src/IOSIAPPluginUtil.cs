@@ -8,7 +8,6 @@ public class IOSIAPPluginUtil
 {
 	public static void PLCreate(string[] productIdentifiers)
 	{
-		IAPNative.Create(productIdentifiers);
 	}
 
 	public static void PLBuy(string productIdentifier)
@@ -18,6 +17,5 @@ public class IOSIAPPluginUtil
 
 	public static void PLRestoreIAP()
 	{
-		IAPNative.Restore();
 	}
 }

@@ -94,15 +94,17 @@ public class PlayTests
     [Fact]
     public void IcyBombFreezesItsNeighboursAndEachTurnChangeAndSplitBallsAct()
     {
-        GameMap map = Play("1_4_0 IcyBomb Yellow", "1_5_0 Color Head", "1_3_0 Color Head", "1_0_0 Change Other", "1_1_0 Split Yellow");
+        GameMap map = Play("1_4_0 IcyBomb Yellow", "1_5_0 Color Head", "1_3_0 Color Head", "1_0_0 Change Other", "1_1_0 Split Yellow", "1_2_0 Color Green");
+        EColorType other = map.GetBall("1_0_0").mColorType;
         TestGame.Run("tap 360 900", "wait 1.5");
-        // the shot's ball too is frozen; the turn's Change ball takes the map's other colour, the
+        // the shot's ball too is frozen; the turn's Change ball takes another of the map's colours, the
         // Split ball fills one empty slot beside it
-        Assert.Equal(EColorType.Yellow, map.GetBall("1_0_0").mColorType);
+        Assert.NotEqual(other, map.GetBall("1_0_0").mColorType);
+        Assert.Contains(map.GetBall("1_0_0").mColorType, new EColorType[] { EColorType.Yellow, EColorType.Green });
         KeyValuePair<string, Ball> split = map.mBallDic.Single(k => k.Key != "1_4_0" && k.Value.mColorType == EColorType.Yellow && k.Value.mBallType == EBallType.Color);
         Assert.Contains(split.Key, map.GetNeibourBalls("1_1_0", false));
         map.DeleteBall(split.Value, false);
-        Assert.Equal("1_0_0 Change 1_1_0 Split 1_3_0 Ice 1_4_0 Color 1_5_0 Ice 2_4_1 Ice", Balls(map));
+        Assert.Equal("1_0_0 Change 1_1_0 Split 1_2_0 Color 1_3_0 Ice 1_4_0 Color 1_5_0 Ice 2_4_1 Ice", Balls(map));
     }
 
     [Fact]

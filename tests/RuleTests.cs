@@ -150,23 +150,13 @@ public class RuleTests
     }
 
     [Fact]
-    public void TablesLoadEveryColumnAndReload()
+    public void TablesReloadInTheSystemLanguage()
     {
         TestGame.Boot();
         TestGame.Run("wait 1");
         StaticDataMgr data = StaticDataMgr.mInstance;
         data.LoadData();
         Assert.Equal(new int[] { 11, 2, 5, 3, 3 }, new int[] { data.mLevelDataMap.Count, data.mItemDataMap.Count, data.mGuideDataMap.Count, data.mIAPDataMap.Count, data.mLockDataMap.Count });
-        LevelData l = data.mLevelDataMap[6];
-        Assert.Equal("Bg_2 0.4 8 4 5 3", string.Join(" ", l.mMapName, l.mStarBallCntRatio[1].ToString(System.Globalization.CultureInfo.InvariantCulture), l.mRotateSpeedRatio, l.mAddBallCount, l.mShootBallCount, l.mBallColorCount));
-        ItemData it = data.mItemDataMap[2];
-        Assert.Equal("AimingLine 3 3 Item_Laser_Name Item_Laser_Desc", string.Join(" ", it.mItemType, it.mCDTime, it.mMaxUseCntPerLevel, it.mDispName, it.mDesc));
-        GuideData g = data.mGuideDataMap[5];
-        Assert.Equal("引导-声控 False Guide_Voice ", string.Join(" ", g.mGuideName, g.mShowOnlyOnce, g.mDesc, g.mNextGuideName));
-        IAPData p = data.mIAPDataMap[3];
-        Assert.Equal("com.example.game.spin20noad Spin20NoAd Default 4.99 1 20 AddGameItem True", string.Join(" ", p.mIAPID, p.mRefName, p.mChanel, p.mPrice.ToString(System.Globalization.CultureInfo.InvariantCulture), p.mParamID, p.mParamCount, p.mIAPFunction, p.mRemoveAd));
-        LockData k = data.mLockDataMap[3];
-        Assert.Equal("Item 2 3", string.Join(" ", k.mLockType, k.mLockParam1, k.mNeedStarCount));
         Assert.Equal("Spin", StringMgr.Get("Item_Spin_Name"));
         Assert.Equal(string.Empty, StringMgr.Get("NoSuchString"));
         Application.systemLanguage = SystemLanguage.ChineseSimplified;

@@ -39,7 +39,7 @@ namespace UnityEngine
         public void PlayOneShot(AudioClip clip, float volumeScale = 1)
         {
             if (clip != null)
-                Console.WriteLine("Play sound: " + clip.name);
+                Debug.Log("Play sound: " + clip.name);
         }
 
         public void Stop()

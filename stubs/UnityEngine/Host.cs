@@ -208,7 +208,7 @@ namespace UnityEngine
             }
             GameObject hitObj = null;
             Camera cam = Camera.main;
-            if (cam != null && Physics.Raycast(cam.ScreenPointToRay(mousePosition), out RaycastHit hit, Mathf.Infinity))
+            if (cam != null && Physics.Raycast(cam.ScreenPointToRay(mousePosition), out RaycastHit hit))
             {
                 hitObj = hit.collider.gameObject;
             }
@@ -247,7 +247,7 @@ namespace UnityEngine
         {
             foreach (Coroutine c in sCoroutines.ToArray())
             {
-                if (!c.mDone && sFrame > c.mFrame && sTime >= c.mDue - Eps && (c.mWaitFor == null || c.mWaitFor.mDone))
+                if (!c.mDone && sFrame > c.mFrame && sTime >= c.mDue - Eps)
                 {
                     Advance(c);
                 }
@@ -260,7 +260,6 @@ namespace UnityEngine
         {
             c.mFrame = sFrame;
             c.mDue = 0;
-            c.mWaitFor = null;
             try
             {
                 if (!c.mRoutine.MoveNext())
@@ -275,17 +274,9 @@ namespace UnityEngine
                 c.mDone = true;
                 return;
             }
-            switch (c.mRoutine.Current)
+            if (c.mRoutine.Current is WaitForSeconds w)
             {
-                case WaitForSeconds w:
-                    c.mDue = sTime + w.mSeconds;
-                    break;
-                case Coroutine k:
-                    c.mWaitFor = k;
-                    break;
-                case IEnumerator e:
-                    c.mWaitFor = c.mOwner.StartCoroutine(e);
-                    break;
+                c.mDue = sTime + w.mSeconds;
             }
         }
 

@@ -34,7 +34,7 @@ namespace UnityEngine
         public static void LogException(Exception exception) { LogError(exception); }
     }
 
-    public enum SystemLanguage { Chinese = 6, English = 10, ChineseSimplified = 40, ChineseTraditional = 41, Unknown = 42 }
+    public enum SystemLanguage { Chinese, English, ChineseSimplified, ChineseTraditional }
 
     public static class Application
     {
@@ -70,7 +70,6 @@ namespace UnityEngine
     // Orthographic only. Screen (0,0) is bottom-left; a screen or viewport point's z is the distance in front.
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 6.4f;
         public float nearClipPlane = 0.3f;
 
@@ -135,9 +134,5 @@ namespace UnityEngine
     }
 
     [Flags]
-    public enum HideFlags
-    {
-        None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8,
-        DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61
-    }
+    public enum HideFlags { None, HideAndDontSave }
 }

@@ -21,7 +21,6 @@ namespace UnityEngine
         internal bool mDone;            // finished or stopped
         internal int mFrame;            // frame of the last yield
         internal double mDue;           // scaled time a WaitForSeconds ends
-        internal Coroutine mWaitFor;    // a nested coroutine being waited for
     }
 
     public class MonoBehaviour : Behaviour

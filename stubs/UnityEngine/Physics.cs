@@ -53,9 +53,6 @@ namespace UnityEngine
             }
         }
 
-        // World-space axis-aligned box around the collider.
-        public abstract Bounds bounds { get; }
-
         // The point of the collider nearest to position (position itself when inside).
         public abstract Vector3 ClosestPoint(Vector3 position);
 
@@ -67,10 +64,9 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
 
-        internal Vector3 WorldCenter { get { return transform.TransformPoint(center); } }
+        internal Vector3 WorldCenter { get { return transform.position; } }
 
         internal float WorldRadius
         {
@@ -78,15 +74,6 @@ namespace UnityEngine
             {
                 Vector3 s = transform.lossyScale;
                 return radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y));
-            }
-        }
-
-        public override Bounds bounds
-        {
-            get
-            {
-                float d = WorldRadius * 2;
-                return new Bounds(WorldCenter, new Vector3(d, d, d));
             }
         }
 
@@ -118,7 +105,6 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
         public Vector3 size { get; set; } = new Vector3(1, 1, 1);
 
         // The oriented box in world space: centre, unit axes and half extents.
@@ -126,21 +112,9 @@ namespace UnityEngine
         {
             Transform t = transform;
             Vector3 s = t.lossyScale;
-            c = t.TransformPoint(center);
+            c = t.position;
             axes = new[] { t.rotation * Vector3.right, t.rotation * Vector3.up, t.rotation * Vector3.forward };
             half = new[] { Math.Abs(size.x * s.x) / 2, Math.Abs(size.y * s.y) / 2, Math.Abs(size.z * s.z) / 2 };
-        }
-
-        public override Bounds bounds
-        {
-            get
-            {
-                GetBox(out Vector3 c, out Vector3[] u, out float[] h);
-                Vector3 e = Vector3.zero;
-                for (int i = 0; i < 3; i++)
-                    e = e + new Vector3(Math.Abs(u[i].x), Math.Abs(u[i].y), Math.Abs(u[i].z)) * h[i];
-                return new Bounds(c, e * 2);
-            }
         }
 
         public override Vector3 ClosestPoint(Vector3 position)
@@ -330,12 +304,8 @@ namespace UnityEngine
         {
             if (a is SphereCollider sa)
                 return (sa.WorldCenter - b.ClosestPoint(sa.WorldCenter)).magnitude < sa.WorldRadius;
-            if (b is SphereCollider sb)
-                return (sb.WorldCenter - a.ClosestPoint(sb.WorldCenter)).magnitude < sb.WorldRadius;
-            // Two boxes: their world axis-aligned bounds (approximate).
-            Bounds x = a.bounds, y = b.bounds;
-            Vector3 d = x.center - y.center, s = (x.size + y.size) / 2;
-            return Math.Abs(d.x) < s.x && Math.Abs(d.y) < s.y && Math.Abs(d.z) < s.z;
+            SphereCollider sb = (SphereCollider)b;   // the only triggers are the balls' spheres
+            return (sb.WorldCenter - a.ClosestPoint(sb.WorldCenter)).magnitude < sb.WorldRadius;
         }
 
         class PairComparer : IEqualityComparer<(Collider, Collider)>

@@ -3,9 +3,9 @@
 // draw nothing.
 namespace UnityEngine.Rendering
 {
-    public enum BlendMode { Zero, One, DstColor, SrcColor, OneMinusDstColor, SrcAlpha, OneMinusSrcColor, DstAlpha, OneMinusDstAlpha, SrcAlphaSaturate, OneMinusSrcAlpha }
-    public enum CullMode { Off, Front, Back }
-    public enum CompareFunction { Disabled, Never, Less, Equal, LessEqual, Greater, NotEqual, GreaterEqual, Always }
+    public enum BlendMode { Zero, OneMinusDstColor }
+    public enum CullMode { Off }
+    public enum CompareFunction { Always }
 }
 
 namespace UnityEngine

@@ -26,8 +26,7 @@ namespace UnityEngine
             {
                 foreach (string file in Directory.GetFiles(dir))
                 {
-                    if (Path.GetExtension(file) != ".meta" &&
-                        string.Equals(Path.GetFileNameWithoutExtension(file), Path.GetFileName(path), StringComparison.OrdinalIgnoreCase))
+                    if (string.Equals(Path.GetFileNameWithoutExtension(file), Path.GetFileName(path), StringComparison.OrdinalIgnoreCase))
                     {
                         return new TextAsset(File.ReadAllBytes(file)) { name = Path.GetFileName(path) };
                     }
@@ -35,7 +34,7 @@ namespace UnityEngine
             }
             if (type == typeof(Object))
             {
-                type = path.StartsWith("Sounds/") ? typeof(AudioClip) : typeof(GameObject);
+                type = typeof(GameObject);
             }
             string key = type.Name + ":" + path;
             if (!sPlaceholders.TryGetValue(key, out Object blank) || !blank)

@@ -32,28 +32,20 @@ namespace UnityEngine
 
         public Vector3 forward => rotation * Vector3.forward;
 
-        public Transform parent { get => mParent; set => SetParent(value, true); }
+        public Transform parent { get => mParent; set => SetParent(value); }
 
         public Transform root => mParent == null ? this : mParent.root;
         public int childCount => mChildren.Count;
         public Transform GetChild(int index) => mChildren[index];
 
-        // A direct child by name, or a path of names "a/b"; inactive children too.
+        // A direct child by name; inactive children too.
         public Transform Find(string name)
         {
-            Transform t = this;
-            foreach (string part in name.Split('/'))
-            {
-                t = t.mChildren.Find(c => c.gameObject.name == part);
-                if (t == null)
-                {
-                    return null;
-                }
-            }
-            return t;
+            return mChildren.Find(c => c.gameObject.name == name);
         }
 
-        public void SetParent(Transform p, bool worldPositionStays)
+        // Keeps the world pose.
+        void SetParent(Transform p)
         {
             if ((object)p == mParent)
             {
@@ -64,12 +56,9 @@ namespace UnityEngine
             mParent?.mChildren.Remove(this);
             mParent = p;
             p?.mChildren.Add(this);
-            if (worldPositionStays)
-            {
-                position = pos;
-                rotation = rot;
-                mLocalScale = p == null ? scale : Div(scale, p.lossyScale);
-            }
+            position = pos;
+            rotation = rot;
+            mLocalScale = p == null ? scale : Div(scale, p.lossyScale);
             Host.Refresh(gameObject);
         }
 
@@ -83,8 +72,6 @@ namespace UnityEngine
             Vector3 q = mLocalPosition + mLocalRotation * Vector3.Scale(mLocalScale, p);
             return mParent == null ? q : mParent.TransformPoint(q);
         }
-
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -103,13 +90,12 @@ namespace UnityEngine
         }
     }
 
-    // The rect is sizeDelta around the pivot; anchoredPosition is the local x, y.
+    // The rect is sizeDelta around the centre; anchoredPosition is the local x, y.
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 
-        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
+        public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
 
         public Vector2 anchoredPosition => localPosition;
 
@@ -117,10 +103,10 @@ namespace UnityEngine
         public void GetWorldCorners(Vector3[] corners)
         {
             Rect r = rect;
-            corners[0] = TransformPoint(r.xMin, r.yMin, 0);
-            corners[1] = TransformPoint(r.xMin, r.yMax, 0);
-            corners[2] = TransformPoint(r.xMax, r.yMax, 0);
-            corners[3] = TransformPoint(r.xMax, r.yMin, 0);
+            corners[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0));
+            corners[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0));
+            corners[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0));
+            corners[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0));
         }
 
         internal override void CopyFrom(Transform t)
@@ -129,7 +115,6 @@ namespace UnityEngine
             if (t is RectTransform r)
             {
                 sizeDelta = r.sizeDelta;
-                pivot = r.pivot;
             }
         }
 

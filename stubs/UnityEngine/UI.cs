@@ -38,16 +38,12 @@ namespace UnityEngine.UI
         public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public virtual string text { get; set; } = "";
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite { get; set; }
 
@@ -78,12 +74,10 @@ namespace UnityEngine.UI
     {
         float mValue;
 
-        public float minValue { get; set; } = 0;
-        public float maxValue { get; set; } = 1;
         public float value
         {
             get { return mValue; }
-            set { mValue = System.Math.Clamp(value, minValue, maxValue); }
+            set { mValue = System.Math.Clamp(value, 0f, 1f); }
         }
     }
 
