@@ -157,8 +157,7 @@ public static partial class Scenes
     static void MainCamera()
     {
         GameObject go = Obj("Main Camera", null, 0, 0, -10);
-        Camera cam = go.AddComponent<Camera>();
-        cam.orthographicSize = 6.4f;
+        go.AddComponent<Camera>();
     }
 
     static UseItemTip Tip(string name, Transform parent, string refName, float x, float y)

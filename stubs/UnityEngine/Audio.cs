@@ -11,9 +11,6 @@ namespace UnityEngine
         public int samples { get; private set; }
         public int channels { get; private set; }
 
-        // A silent one-second placeholder clip.
-        internal AudioClip() : this("", 44100, 1, false) { }
-
         internal AudioClip(string name, int samples, int channels, bool isMicrophone)
         {
             this.name = name;

@@ -101,12 +101,9 @@ namespace UnityEngine
             {
                 sHold--;
             }
-            foreach (GameObject g in sObjects.ToArray())
+            foreach (MonoBehaviour m in sBehaviours.ToArray())
             {
-                foreach (Component c in g.mComponents.ToArray())
-                {
-                    (c as MonoBehaviour)?.Sync();
-                }
+                m.Sync();
             }
             SceneManager.Raise(sActiveScene, old);
         }
@@ -314,7 +311,7 @@ namespace UnityEngine
             List<Component> comps = new List<Component>();
             if (o is GameObject g)
             {
-                Gather(g, comps);
+                comps.AddRange(g.GetComponentsInChildren<Component>(true));
             }
             else
             {
@@ -355,15 +352,6 @@ namespace UnityEngine
             else if (o is Component k)
             {
                 k.gameObject.mComponents.Remove(k);
-            }
-        }
-
-        static void Gather(GameObject g, List<Component> comps)
-        {
-            comps.AddRange(g.mComponents);
-            foreach (Transform t in g.transform.mChildren)
-            {
-                Gather(t.gameObject, comps);
             }
         }
 
@@ -415,9 +403,9 @@ namespace UnityEngine
 
         // A copy of the tree: objects, poses, components with their fields; references into the tree point
         // into the copy. The root goes to the scene root at the original's world pose; wakes up when complete.
-        internal static GameObject Clone(GameObject src, out Dictionary<object, object> map)
+        internal static GameObject Clone(GameObject src)
         {
-            map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+            Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             List<Component> sources = new List<Component>();
             GameObject root;
             sHold++;
@@ -442,10 +430,10 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject s, Transform parent, Dictionary<object, object> map, List<Component> sources)
         {
-            GameObject d = new GameObject(s.name) { layer = s.layer, mActiveSelf = s.mActiveSelf, hideFlags = s.hideFlags };
+            GameObject d = new GameObject(s.name) { layer = s.layer, mActiveSelf = s.mActiveSelf };
             if (s.transform is RectTransform)
             {
-                d.AddComponent(typeof(RectTransform), false);
+                d.AddComponent(typeof(RectTransform));
             }
             d.transform.CopyFrom(s.transform);
             d.transform.mParent = parent;
@@ -456,7 +444,7 @@ namespace UnityEngine
             {
                 if (!(c is Transform))
                 {
-                    map[c] = d.AddComponent(c.GetType(), false);
+                    map[c] = d.AddComponent(c.GetType());
                     sources.Add(c);
                 }
             }

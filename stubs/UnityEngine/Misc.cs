@@ -78,10 +78,10 @@ namespace UnityEngine
         {
             get
             {
-                foreach (GameObject g in Host.sObjects)
+                foreach (GameObject g in Host.AllObjects)
                 {
-                    Camera c = g.mDestroyed ? null : g.GetComponent<Camera>();
-                    if (c != null && c.enabled && g.activeInHierarchy && !g.IsAsset)
+                    Camera c = g.GetComponent<Camera>();
+                    if (c != null && c.enabled && g.activeInHierarchy)
                     {
                         return c;
                     }

@@ -9,9 +9,6 @@ namespace UnityEngine
 
     public class Object
     {
-        static int sNextId;
-
-        readonly int mId = ++sNextId;
         string mName;
         internal bool mDestroyed;
 
@@ -35,13 +32,12 @@ namespace UnityEngine
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object o) => (o == null || o is Object) && this == (o as Object);
-        public override int GetHashCode() => mId;
+        public override int GetHashCode() => base.GetHashCode();
 
-        // A copy of a GameObject's tree (see Host.Clone); for a component, its copy in the copied tree.
+        // A copy of a GameObject's tree (see Host.Clone).
         public static Object Instantiate(Object original)
         {
-            Host.Clone(original as GameObject ?? ((Component)original).gameObject, out Dictionary<object, object> map);
-            return (Object)map[original];
+            return Host.Clone((GameObject)original);
         }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
@@ -105,9 +101,9 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            foreach (GameObject g in Host.sObjects)
+            foreach (GameObject g in Host.AllObjects)
             {
-                if (!g.mDestroyed && g.name == name && g.activeInHierarchy && !g.IsAsset)
+                if (g.name == name && g.activeInHierarchy)
                 {
                     return g;
                 }
@@ -117,10 +113,8 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        public Component AddComponent(Type type) => AddComponent(type, true);
-
         // A RectTransform takes the place of the Transform; [RequireComponent] types are added first.
-        internal Component AddComponent(Type type, bool required)
+        public Component AddComponent(Type type)
         {
             if (type == typeof(RectTransform))
             {
@@ -128,7 +122,7 @@ namespace UnityEngine
             }
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                if (required && GetComponent(r.mType) == null)
+                if (GetComponent(r.mType) == null)
                 {
                     AddComponent(r.mType);
                 }

@@ -36,7 +36,6 @@ namespace UnityEngine
 
     public abstract class Collider : Component
     {
-        public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
 
         public Rigidbody attachedRigidbody
@@ -196,8 +195,8 @@ namespace UnityEngine
 
     public static class Physics
     {
-        // Pairs of colliders that overlapped at the last step (at least one a trigger).
-        static HashSet<(Collider, Collider)> sOverlaps = new HashSet<(Collider, Collider)>(new PairComparer());
+        // Pairs of colliders that overlapped at the last step (at least one a trigger), in creation order.
+        static HashSet<(Collider, Collider)> sOverlaps = new HashSet<(Collider, Collider)>();
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = -1)
         {
@@ -241,19 +240,14 @@ namespace UnityEngine
             return hits;
         }
 
-        // Enabled colliders on live objects that are active in the hierarchy.
+        // Colliders on live objects that are active in the hierarchy.
         static List<Collider> LiveColliders()
         {
             List<Collider> list = new List<Collider>();
             foreach (GameObject go in Host.AllObjects)
             {
-                if (go == null || !go.activeInHierarchy)
-                    continue;
-                foreach (Collider c in go.GetComponents<Collider>())
-                {
-                    if (c != null && c.enabled)
-                        list.Add(c);
-                }
+                if (go.activeInHierarchy)
+                    list.AddRange(go.GetComponents<Collider>());
             }
             return list;
         }
@@ -263,7 +257,7 @@ namespace UnityEngine
         {
             foreach (GameObject go in Host.AllObjects)
             {
-                if (go == null || !go.activeInHierarchy)
+                if (!go.activeInHierarchy)
                     continue;
                 foreach (Rigidbody body in go.GetComponents<Rigidbody>())
                     body.Simulate(dt);
@@ -274,7 +268,7 @@ namespace UnityEngine
             for (int i = 0; i < colliders.Count; i++)
                 bodies[i] = colliders[i].attachedRigidbody;
 
-            HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>(new PairComparer());
+            HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
             List<(Collider, Collider)> entered = new List<(Collider, Collider)>();
             for (int i = 0; i < colliders.Count; i++)
             {
@@ -300,25 +294,13 @@ namespace UnityEngine
             }
         }
 
+        // One of the two is a sphere: the only triggers are the balls' spheres.
         static bool Overlap(Collider a, Collider b)
         {
-            if (a is SphereCollider sa)
-                return (sa.WorldCenter - b.ClosestPoint(sa.WorldCenter)).magnitude < sa.WorldRadius;
-            SphereCollider sb = (SphereCollider)b;   // the only triggers are the balls' spheres
-            return (sb.WorldCenter - a.ClosestPoint(sb.WorldCenter)).magnitude < sb.WorldRadius;
-        }
-
-        class PairComparer : IEqualityComparer<(Collider, Collider)>
-        {
-            public bool Equals((Collider, Collider) p, (Collider, Collider) q)
-            {
-                return ((object)p.Item1 == q.Item1 && (object)p.Item2 == q.Item2) || ((object)p.Item1 == q.Item2 && (object)p.Item2 == q.Item1);
-            }
-
-            public int GetHashCode((Collider, Collider) p)
-            {
-                return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(p.Item1) ^ System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(p.Item2);
-            }
+            if (!(a is SphereCollider))
+                (a, b) = (b, a);
+            SphereCollider s = (SphereCollider)a;
+            return (s.WorldCenter - b.ClosestPoint(s.WorldCenter)).magnitude < s.WorldRadius;
         }
     }
 }

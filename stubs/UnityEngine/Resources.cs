@@ -52,7 +52,7 @@ namespace UnityEngine
             }
             if (type == typeof(AudioClip))
             {
-                return new AudioClip { name = name };
+                return new AudioClip(name, 44100, 1, false);   // a silent second
             }
             if (type == typeof(GameObject))
             {
