@@ -128,35 +128,23 @@ namespace UnityEngine
 
         internal override bool Cast(Vector3 origin, Vector3 dir, float radius, float maxDistance, out float distance)
         {
+            // Slab test in the box's frame; a sphere goes as a ray against the box grown by its radius
+            // (exact on the faces, a little early at the edges and corners).
             distance = 0;
-            if (radius > 0)
-            {
-                // Sphere tracing against the exact distance to the box.
-                for (int i = 0; i < 200 && distance <= maxDistance; i++)
-                {
-                    Vector3 p = origin + dir * distance;
-                    Vector3 q = ClosestPoint(p);
-                    float gap = (p - q).magnitude - radius;
-                    if (gap <= 1e-5f)
-                        return true;
-                    distance += gap;
-                }
-                return false;
-            }
-            // Ray: slab test in the box's frame.
             GetBox(out Vector3 c, out Vector3[] u, out float[] h);
             float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
             for (int i = 0; i < 3; i++)
             {
+                float e = h[i] + radius;
                 float o = Vector3.Dot(origin - c, u[i]);
                 float d = Vector3.Dot(dir, u[i]);
                 if (Math.Abs(d) < 1e-9f)
                 {
-                    if (Math.Abs(o) > h[i])
+                    if (Math.Abs(o) > e)
                         return false;
                     continue;
                 }
-                float t1 = (-h[i] - o) / d, t2 = (h[i] - o) / d;
+                float t1 = (-e - o) / d, t2 = (e - o) / d;
                 if (t1 > t2)
                 {
                     float tmp = t1;
@@ -166,6 +154,8 @@ namespace UnityEngine
                 tMin = Math.Max(tMin, t1);
                 tMax = Math.Min(tMax, t2);
             }
+            if (radius > 0 && tMin < 0 && tMax >= 0)
+                return true;   // overlaps at the start
             distance = tMin;
             return tMin >= 0 && tMin <= tMax;
         }
