@@ -11,6 +11,7 @@ public class ScreenSwitchBlackout : MonoBehaviour
     private static ScreenSwitchBlackout mInstance = null;
 
     public Image m_Image;
+    private bool mDarkening;      // until the action has run
 
     void Awake()
     {
@@ -26,12 +27,18 @@ public class ScreenSwitchBlackout : MonoBehaviour
             action();
             return;
         }
+        // A second switch asked for while the screen darkens (a double tap) is dropped, so the action runs once.
+        if (mInstance.mDarkening)
+        {
+            return;
+        }
         mInstance.StartCoroutine(mInstance.ShowProcess(seconds, action));
     }
 
     // Half the time fading in, half fading out.
     IEnumerator ShowProcess(float seconds, System.Action action)
     {
+        mDarkening = true;
         float speed = 2.0f / seconds;
         Color color = new Color(0, 0, 0, 0);
         m_Image.color = color;
@@ -43,6 +50,7 @@ public class ScreenSwitchBlackout : MonoBehaviour
             yield return null;
         }
 
+        mDarkening = false;
         action();
 
         while (color.a > 0.0f)

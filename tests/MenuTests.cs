@@ -37,7 +37,12 @@ public class MenuTests
         // a greyed icon, then a drag released on level 1's icon: neither opens a level
         TestGame.Run(On("tap", 2), "wait 2", On("drag", 1, 50), "wait 2");
         Assert.Equal("Menu", SceneManager.GetActiveScene().name);
-        TestGame.Run(On("tap", 1), "wait 2");
+        // a double tap opens the level once
+        string tapOne = On("tap", 1);
+        TestGame.Run(tapOne, "wait 0.3", tapOne, "wait 0.6");
+        GameLogic game = TestGame.Find<GameLogic>();
+        TestGame.Run("wait 2");
+        Assert.Same(game, TestGame.Find<GameLogic>());
         Assert.Equal("Game", SceneManager.GetActiveScene().name);
         Assert.Equal(1, GameLogic.sLevelID);
         Assert.Equal(6, TestGame.Find<GameMap>().GetBallCount());
