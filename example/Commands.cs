@@ -149,19 +149,6 @@ public static class Commands
         return " @(" + Mathf.RoundToInt(p.x) + "," + Mathf.RoundToInt(p.y) + ")";
     }
 
-    // The enum's own name of a value, not an upper-case alias of it (EColorType.RED is Red)
-    static string Name(Enum e)
-    {
-        foreach (string n in Enum.GetNames(e.GetType()))
-        {
-            if (n != n.ToUpperInvariant() && Enum.Parse(e.GetType(), n).Equals(e))
-            {
-                return n;
-            }
-        }
-        return e.ToString();
-    }
-
     static bool OnScreen(Vector3 world)
     {
         Vector3 p = (Camera.main != null) ? Camera.main.WorldToScreenPoint(world) : Vector3.zero;
@@ -261,7 +248,7 @@ public static class Commands
                 {
                     slot = go.name;
                 }
-                Console.WriteLine("ball " + slot + " " + Name(ball.mBallType) + " " + Name(ball.mColorType)
+                Console.WriteLine("ball " + slot + " " + Ball.EnumName(ball.mBallType) + " " + Ball.EnumName(ball.mColorType)
                     + (ball.mSelected ? " selected" : string.Empty) + At(go.transform.position));
             }
         }

@@ -63,7 +63,7 @@ public class Ball : MonoBehaviour
         }
         else
         {
-            spriteRenderer.sprite = Resources.Load<Sprite>("Balls/" + ballType);
+            spriteRenderer.sprite = Resources.Load<Sprite>("Balls/" + EnumName(ballType));
         }
         spriteRenderer.color = GetBallColor(colorType);
     }
@@ -83,7 +83,21 @@ public class Ball : MonoBehaviour
 
     public static Sprite GetBallSprite(EColorType colorType)
     {
-        return Resources.Load<Sprite>("Balls/" + colorType);
+        return Resources.Load<Sprite>("Balls/" + EnumName(colorType));
+    }
+
+    // The enum's own name of a value, not an upper-case alias of it (EColorType.BROWN is Brown):
+    // ToString may give either of two names that share a value
+    public static string EnumName(System.Enum value)
+    {
+        foreach (string name in System.Enum.GetNames(value.GetType()))
+        {
+            if (name != name.ToUpperInvariant() && System.Enum.Parse(value.GetType(), name).Equals(value))
+            {
+                return name;
+            }
+        }
+        return value.ToString();
     }
 
     public static Color GetBallColor(EColorType colorType)
