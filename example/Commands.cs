@@ -86,14 +86,14 @@ public static class Commands
     // object has that name.
     static void Press(string key, string arg)
     {
-        List<Scenes.ButtonWire> wires = Scenes.sButtons.FindAll(w => w.mKey == key && w.mButton != null);
+        List<Scenes.ButtonWire> wires = Scenes.sButtons.FindAll(w => w.mKey == key && w.mButton != null
+            && (arg == null || w.mButton.gameObject.name == arg));
         if (wires.Count == 0)
         {
-            Console.WriteLine("press: no such button " + key);
+            Console.WriteLine("press: no such button " + key + ((arg != null) ? " " + arg : string.Empty));
             return;
         }
-        Scenes.ButtonWire wire = wires.Find(w => w.mButton.gameObject.activeInHierarchy
-            && (arg == null || w.mButton.gameObject.name == arg));
+        Scenes.ButtonWire wire = wires.Find(w => w.mButton.gameObject.activeInHierarchy);
         if (wire == null)
         {
             Console.WriteLine("press: " + key + " is not active");
@@ -165,7 +165,7 @@ public static class Commands
     // shooter's queue, the buttons one can press
     public static void PrintScreen()
     {
-        List<GameObject> live = new List<GameObject>(Host.AllObjects).FindAll(go => go != null && go.activeInHierarchy);
+        List<GameObject> live = new List<GameObject>(Host.AllObjects).FindAll(go => go.activeInHierarchy);
         StringBuilder head = new StringBuilder("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         foreach (GameObject go in live)
         {

@@ -93,7 +93,7 @@ public static partial class Scenes
     }
 
     // Makes go a button (Image + Button) whose onClick calls target's public method
-    public static Button Wire(GameObject go, Component target, string method)
+    public static void Wire(GameObject go, Component target, string method)
     {
         if (go.GetComponent<Image>() == null)
         {
@@ -103,7 +103,6 @@ public static partial class Scenes
         MethodInfo info = target.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance);
         button.onClick.AddListener((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), target, info));
         sButtons.Add(new ButtonWire { mKey = target.GetType().Name + "." + method, mButton = button });
-        return button;
     }
 
     public static GameObject Btn(string name, Transform parent, Component target, string method, float x, float y)

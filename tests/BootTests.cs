@@ -18,21 +18,11 @@ public class BootTests
         // The start itself, in the same save folder: its first screen is whole, and its quit saves what the game
         // saves on its way out (the wheel's count), so the next boot shows it
         Host.Reset();
-        TextWriter stdout = Console.Out;
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
         Console.SetIn(new StringReader("screen\nmic 1\nwait 40\nscreen\nquit\n"));
-        try
-        {
-            Program.Main(new string[0]);
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-        }
-        Assert.DoesNotContain("Error", output.ToString());
-        Assert.Contains("> screen\nscene Menu, MenuMgr state Start\n", output.ToString().Replace("\r", string.Empty));
-        Assert.Contains("slider SoundGameUI/m_Progress 0.11", output.ToString());
+        string output = TestGame.Out(() => Program.Main(new string[0]));
+        Assert.DoesNotContain("Error", output);
+        Assert.Contains("> screen\nscene Menu, MenuMgr state Start\n", output);
+        Assert.Contains("slider SoundGameUI/m_Progress 0.11", output);
         CryptoPrefs.Reload();
         Assert.Equal(11, CryptoPrefs.GetInt("SG:CurRotationCount", 0));
         TestGame.Boot(restart: true);

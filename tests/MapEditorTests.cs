@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
@@ -57,16 +56,15 @@ public class MapEditorTests
         File.Delete("Assets/Resources/Map/11.bytes");
         TestGame.Run("wait 0.1");
         Open("1");
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        foreach (string id in new string[] { "", "x", "99", "11" })
+        string log = TestGame.Out(() =>
         {
-            Open(id);
-        }
-        TestGame.Run("press MapEditor.OnCreateMapBtn", "type 2", "press EditorInput.OnOkBtn");
-        Console.SetOut(console);
-        Assert.Equal(5, log.ToString().Split("Error: ").Length - 1);
+            foreach (string id in new string[] { "", "x", "99", "11" })
+            {
+                Open(id);
+            }
+            TestGame.Run("press MapEditor.OnCreateMapBtn", "type 2", "press EditorInput.OnOkBtn");
+        });
+        Assert.Equal(5, log.Split("Error: ").Length - 1);
         MapEditor editor = TestGame.Find<MapEditor>();
         Assert.Equal("当前地图:1", editor.m_CurMapName.text);
         Assert.Equal(6, TestGame.Find<GameMap>().GetBallCount());

@@ -7,16 +7,6 @@ using Xunit;
 
 public class RuleTests
 {
-    // The game's map of level 1 (walls placed), emptied
-    static GameMap EmptyMap()
-    {
-        TestGame.Boot("Game");
-        TestGame.Run("wait 2");
-        GameMap map = TestGame.Find<GameMap>();
-        map.DeleteAllBalls();
-        return map;
-    }
-
     static string Ids(IEnumerable<Ball> balls)
     {
         return string.Join(" ", balls.Select(b => GameMap.BallID(b.mLayer, b.mPhase, b.mIndex)).OrderBy(s => s));
@@ -25,7 +15,7 @@ public class RuleTests
     [Fact]
     public void SlotIdsAndPositionsMatchInATurnedCluster()
     {
-        GameMap map = EmptyMap();
+        GameMap map = PlayTests.Play();
         Transform center = map.GetCenter().transform;
         center.rotation = Quaternion.Euler(0, 0, 37);
         for (int layer = 0; layer < 3; ++layer)
@@ -50,7 +40,7 @@ public class RuleTests
     [Fact]
     public void NeighboursAreTheSlotsOneBallAway()
     {
-        GameMap map = EmptyMap();
+        GameMap map = PlayTests.Play();
         for (int layer = 0; layer < 4; ++layer)
         {
             map.CreateANewLayerBalls(EBallType.Color, EColorType.Red);
@@ -69,7 +59,7 @@ public class RuleTests
     [Fact]
     public void UnlinkedBallsAreThoseNoChainJoinsToTheCentre()
     {
-        GameMap map = EmptyMap();
+        GameMap map = PlayTests.Play();
         foreach (string id in new string[] { "1_0_0", "2_0_1", "3_0_2", "2_3_0", "3_3_0", "3_2_1" })
         {
             string[] s = id.Split('_');
@@ -81,7 +71,7 @@ public class RuleTests
     [Fact]
     public void ColourListTakesColourSplitAndChangeBalls()
     {
-        GameMap map = EmptyMap();
+        GameMap map = PlayTests.Play();
         EBallType[] types = { EBallType.Color, EBallType.Split, EBallType.Change, EBallType.Ice, EBallType.Stone, EBallType.Bomb };
         for (int i = 0; i < types.Length; ++i)
         {
@@ -98,7 +88,7 @@ public class RuleTests
     [Fact]
     public void SpinLosesTheBallsAFullTurnCarriesIntoAWall()
     {
-        GameMap map = EmptyMap();
+        GameMap map = PlayTests.Play();
         // up-left at 60 degrees; the nearest walls, left and right, are 3.5 from the centre
         for (int layer = 1; layer <= 9; ++layer)
         {

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using GoogleMobileAds.Api;
 using UnityEngine;
@@ -8,28 +7,6 @@ using Xunit;
 
 public class ShopAdTests
 {
-    // What the program prints while the action runs
-    static string Out(Action action)
-    {
-        StringWriter w = new StringWriter();
-        TextWriter old = Console.Out;
-        Console.SetOut(w);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(old);
-        }
-        return w.ToString();
-    }
-
-    static string Out(params string[] lines)
-    {
-        return Out(() => TestGame.Run(lines));
-    }
-
     static string Price(string refName)
     {
         return GameObject.Find(refName).transform.Find("Price").GetComponent<Text>().text;
@@ -52,7 +29,7 @@ public class ShopAdTests
         TestGame.Run("press Menu_Level.OnMenuShopBtn", "press Menu_Level.OnMenuShopBtn");
         Assert.Equal("0.99", Price("Spin5"));
         Assert.Equal("20", GameObject.Find("Spin20NoAd").transform.Find("Count").GetComponent<Text>().text);
-        string o = Out("press IAPItemButton.OnClick Spin5");
+        string o = TestGame.Out("press IAPItemButton.OnClick Spin5");
         Assert.Contains("buy com.example.game.spin5 -> OnIAPFailed", o);
         Assert.Single(o.Split('\n'), l => l.Contains("Buy Failed"));
         Assert.False(IAPManager.mInstance.m_BlackMask.activeSelf);
@@ -66,10 +43,10 @@ public class ShopAdTests
         ToLevelMap();
         IAPNative.AnswerPaid(true);
         TestGame.Run("press Menu_Level.OnMenuShopBtn");
-        Assert.Contains("Buy Success", Out("press IAPItemButton.OnClick Laser5"));
+        Assert.Contains("Buy Success", TestGame.Out("press IAPItemButton.OnClick Laser5"));
         Assert.Equal(8, ItemMgr.mInstance.GetItemCnt(2));
         Assert.True(BannerView.AnyShowing);
-        Assert.Contains("Buy Success", Out("press IAPItemButton.OnClick Spin20NoAd"));
+        Assert.Contains("Buy Success", TestGame.Out("press IAPItemButton.OnClick Spin20NoAd"));
         Assert.Equal(23, ItemMgr.mInstance.GetItemCnt(1));
         Assert.False(BannerView.AnyShowing);
         Assert.False(IAPManager.mInstance.m_BlackMask.activeSelf);
@@ -88,7 +65,7 @@ public class ShopAdTests
         TestGame.Run("press Menu_Level.OnMenuShopBtn");
         EventMgr.FireEvent("UpdateProductPrice", "com.example.game.spin5|1.49");
         Assert.Equal("1.49", Price("Spin5"));
-        Assert.Contains("Error:", Out(() => EventMgr.FireEvent("UpdateProductPrice", "com.example.game.laser5")));
+        Assert.Contains("Error:", TestGame.Out(() => EventMgr.FireEvent("UpdateProductPrice", "com.example.game.laser5")));
         Assert.Equal("0.99", Price("Laser5"));
         TestGame.Run("press ShopMgr.OnCloseBtn");
     }
@@ -125,7 +102,7 @@ public class ShopAdTests
         ItemMgr.mInstance.AddItem(1, -3);
         Time.timeScale = 0.5f;
         EventMgr.FireEvent("BallHitWall", TestGame.Find<GameMap>().mBallDic.Values.First());
-        string o = Out("wait 3");
+        string o = TestGame.Out("wait 3");
         Assert.Contains("interstitial shown", o);
         Assert.Equal(1f, Time.timeScale);
         GS_Result result = TestGame.Find<GS_Result>();
@@ -143,7 +120,7 @@ public class ShopAdTests
         TestGame.Boot("Game");
         TestGame.Run("wait 4");
         GameLogic.mInstance.mGameResult = EGameResult.Win;
-        string o = Out(() =>
+        string o = TestGame.Out(() =>
         {
             for (int i = 0; i < 2; ++i)
             {

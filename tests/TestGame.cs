@@ -49,6 +49,28 @@ public static class TestGame
         }
     }
 
+    // What the program prints while the action runs
+    public static string Out(Action action)
+    {
+        StringWriter w = new StringWriter();
+        TextWriter old = Console.Out;
+        Console.SetOut(w);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(old);
+        }
+        return w.ToString();
+    }
+
+    public static string Out(params string[] lines)
+    {
+        return Out(() => Run(lines));
+    }
+
     // The first live component of a type
     public static T Find<T>() where T : Component
     {
