@@ -94,7 +94,12 @@ public class AdManager : MonoBehaviour
             return 0;
         }
 
-        // This ignores the date, so it can read low before the first rewarded ad of a new day.
+        // A different date means none shown yet today, as in CanShowAwardedAdToday.
+        DateTime now = DateTime.Now;
+        if (mInstance.mLastShowAwardedAdDate.Date != now.Date || mInstance.mLastShowAwardedAdDate.Month != now.Month)
+        {
+            return MaxAwardedAdShowCountADay;
+        }
         return Mathf.Max(0, MaxAwardedAdShowCountADay - mInstance.mAwardedAdShowCountToday);
     }
 
@@ -243,14 +248,15 @@ public class AdmobMgr : IAdMgr
     { 
         mAwardedAdSuccess = succAction;
         mAwardedAdFailded = failedAction;
-        // When nothing is loaded the failure callback runs at once and no new load is requested
-        // here.
+        // When nothing is loaded the failure callback runs at once and a new load is requested,
+        // since a failed load asks for none.
         if (!mRewardedVideo.IsLoaded())
         {
             if (failedAction != null)
             {
                 failedAction();
             }
+            RequestRewardedVideo();
             return; 
         }
         mRewardedVideo.Show(); 
@@ -360,11 +366,14 @@ public class AdmobMgr : IAdMgr
             }
             else
             {
-                // Callers always get the close callback, even when no ad can be shown.
+                // Callers always get the close callback, even when no ad can be shown; a failed
+                // load is asked for again.
                 if (mInterstitialCloseAction != null)
                 {
                     mInterstitialCloseAction();
                 }
+                mInterstitialCloseAction = null;
+                RequestInterstitial();
             }
         }
         else
@@ -373,6 +382,7 @@ public class AdmobMgr : IAdMgr
             {
                 mInterstitialCloseAction();
             }
+            mInterstitialCloseAction = null;
             RequestInterstitial();
         }
         Debug.Log("ShowInterstitial");
@@ -424,8 +434,7 @@ public class AdmobMgr : IAdMgr
 
     public void HandleRewardBasedVideoClosed(object sender, EventArgs args)
     {
-        // The failure callback runs on every close, including after a reward was given, so callers
-        // may see both callbacks.
+        // The failure callback runs on a close without a reward; a reward clears it first.
         if (mAwardedAdFailded != null)
         {
             mAwardedAdFailded();
@@ -435,6 +444,7 @@ public class AdmobMgr : IAdMgr
 
     public void HandleRewardBasedVideoRewarded(object sender, Reward args)
     {
+        mAwardedAdFailded = null;
         if (mAwardedAdSuccess != null)
         {
             mAwardedAdSuccess();
@@ -474,6 +484,8 @@ public class AdmobMgr : IAdMgr
         {
             mInterstitialCloseAction();
         }
+        // Spent, so a failed reload below can't run it a second time.
+        mInterstitialCloseAction = null;
         // A fresh interstitial is loaded after each close because one ad object serves a single
         // show.
         RequestInterstitial();

@@ -59,7 +59,11 @@ public class CenterFish : MonoBehaviour {
         initMoveDir.z = 0;
 
         // Face the target once before the delay so the fish waits already pointing the right way.
-        transform.Rotate(0, 0, -Vector3.Angle(Vector3.right, initMoveDir));
+        // Signed from the y component, as in the loop below.
+        float initAngle = -Vector3.Angle(Vector3.right, initMoveDir);
+        if (initMoveDir.y > 0)
+            initAngle = -initAngle;
+        transform.Rotate(0, 0, initAngle);
 
         Vector3 curFlyDir = initMoveDir;
 

@@ -140,7 +140,8 @@ public class GS_Game : LogicStateBase, IFlyBallEventDelegate {
         if (mPunishBalls.Count > 0) return;
         if (mAnimating) return;
 
-        if (EventSystem.current.IsPointerOverGameObject()) {
+        // Over UI only a new press is ignored; an aim in progress is ended by the branches below.
+        if (!mIsMouseDown && EventSystem.current.IsPointerOverGameObject()) {
             return;
         }
 

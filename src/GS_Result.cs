@@ -284,7 +284,7 @@ public class GS_Result : LogicStateBase
         {
             int levelPassCondition = 0;
             // Next level is open only while nextLevelID is below the unlock level; with no lock
-            // data that level is sCurPassedLevel + 1, so only levels up to the passed one plus one
+            // data that level is sCurPassedLevel + 2, so only levels up to the passed one plus one
             // can be played.
             LockData lockData = UnlockMgr.GetNextLevelLockData((ushort)GlobalData.sCurPassedLevel, 10000);
             if (lockData != null)
@@ -293,7 +293,7 @@ public class GS_Result : LogicStateBase
             }
             else
             {
-                levelPassCondition = GlobalData.sCurPassedLevel + 1;
+                levelPassCondition = GlobalData.sCurPassedLevel + 2;
             }
 
             if (nextLevelID < levelPassCondition)

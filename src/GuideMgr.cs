@@ -112,10 +112,14 @@ public class GuideMgr : MonoBehaviour
         {
             guideFinishCount = mGuideFinishCountDic[guideName];
         }
-        // Once-only guides are skipped silently after their first completion, without running
-        // finishAction.
+        // Once-only guides are skipped after their first completion; finishAction runs as if
+        // the guide closed, so a chain's callback is not lost.
         if (guideData.mShowOnlyOnce && guideFinishCount > 0)
         {
+            if (finishAction != null)
+            {
+                finishAction();
+            }
             return;
         }
 

@@ -117,8 +117,8 @@ public class LevelIcon : MonoBehaviour
 			    this.gameObject.GetComponent<SpriteButton>().SetDisabled(false);
 			    spriteRenderer.color = Color.white;
 			    mIsCurLevel = true;
-			    // Each call that lands here starts another coroutine; several can run at once on
-			    // the same icon.
+			    // An earlier flash is stopped, so one coroutine runs on the icon.
+			    StopAllCoroutines();
 			    StartCoroutine(FlashBtn());
 		    }
 		    else

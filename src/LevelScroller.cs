@@ -30,6 +30,7 @@ public class LevelScroller : MonoBehaviour
 	private float mMoveSpeed;
 	private Vector3 mLevelIconRoot_MouseDownPos;
 	private Vector3 mLevelBgRoot_MouseDownPos;
+	private bool mStarted;
 
 	void Start ()
 	{
@@ -44,7 +45,7 @@ public class LevelScroller : MonoBehaviour
 		m_IconUpEdge.transform.parent = m_IconUpEdge.transform.parent.parent;
 		m_IconDownEdge.transform.parent = m_IconDownEdge.transform.parent.parent;
 		// Temporary markers at the top and bottom of the viewport, reparented so their local Y can
-		// be compared with the edge markers.
+		// be compared with the edge markers, and destroyed once the limits are set.
 		GameObject screenUpEdgeObj = new GameObject("screenUpEdgeObj");
 		screenUpEdgeObj.transform.position = Camera.main.ViewportToWorldPoint(new Vector3(0, 1, 0));
 		screenUpEdgeObj.transform.parent = m_BgDownEdge.parent;
@@ -57,12 +58,15 @@ public class LevelScroller : MonoBehaviour
 		m_LevelBgRoot_MinY = m_LevelBgRoot.transform.localPosition.y + screenUpEdgeObj.transform.localPosition.y - m_BgUpEdge.transform.localPosition.y;
 		m_LevelIconRoot_MaxY = m_LevelIconRoot.transform.localPosition.y + screenDownEdgeObj.transform.localPosition.y - m_IconDownEdge.transform.localPosition.y;
 		m_LevelIconRoot_MinY = m_LevelIconRoot.transform.localPosition.y + screenUpEdgeObj.transform.localPosition.y - m_IconUpEdge.transform.localPosition.y;
+		Destroy(screenUpEdgeObj);
+		Destroy(screenDownEdgeObj);
 		// Clamp the starting position so the first frame already lies inside the scroll range.
 		Vector3 v3Tmp = m_LevelIconRoot.transform.localPosition;
 		v3Tmp.y = Mathf.Min( v3Tmp.y, m_LevelIconRoot_MaxY );
 		v3Tmp.y = Mathf.Max( v3Tmp.y, m_LevelIconRoot_MinY );
 		m_LevelIconRoot.transform.localPosition = v3Tmp;
 		UpdateBgPos();
+		mStarted = true;
 		AutoScrollToLevel(GlobalData.sCurPassedLevel);
 	}
 	
@@ -73,7 +77,11 @@ public class LevelScroller : MonoBehaviour
 
 	void OnEnable()
 	{
-		AutoScrollToLevel(GlobalData.sCurPassedLevel);
+		// The first enable comes before Start sets the scroll limits; Start scrolls then.
+		if (mStarted)
+		{
+			AutoScrollToLevel(GlobalData.sCurPassedLevel);
+		}
 	}
 
 	void Update ()

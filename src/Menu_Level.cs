@@ -40,7 +40,8 @@ public class Menu_Level : LogicStateBase
 		}
 		else if( GlobalData.sCurPassedLevel > 0 )
 		{
-			mNextLockedLevel = GlobalData.sCurPassedLevel + 1;
+			// With no lock ahead, the level after the passed one is the last playable.
+			mNextLockedLevel = GlobalData.sCurPassedLevel + 2;
 		}
 	}
 

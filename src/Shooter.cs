@@ -42,8 +42,8 @@ public class Shooter : MonoBehaviour {
 
     void OnDestroy()
     {
-        mInstance = null;
         ShowShootingLine(false);
+        mInstance = null;
     }
 
 	void Start () {
@@ -311,8 +311,8 @@ public class Shooter : MonoBehaviour {
         if (colorList.Count > 0)
         {
             // Balls whose colour has disappeared from the map are recoloured: they dip down, swap
-            // sprite, then rise back.
-            for (int i = 0; i < mQueue.Count; ++i)
+            // sprite, then rise back. Balls past the slots wait until a push moves them in.
+            for (int i = 0; i < mQueue.Count && i < m_ShootingQueue.Length; ++i)
             {
                 if (!colorList.Contains(mQueue[i]))
                 {
@@ -356,7 +356,7 @@ public class Shooter : MonoBehaviour {
         List<EColorType> colorList = mMap.GetBallsColorList();
         if (colorList.Count > 0)
         {
-            for (int i = 0; i < mQueue.Count; ++i)
+            for (int i = 0; i < mQueue.Count && i < m_ShootingQueue.Length; ++i)
             {
                 if (!colorList.Contains(mQueue[i]))
                 {

@@ -54,7 +54,15 @@ public class SoundGame : MonoBehaviour
 
     void OnDisable()
     {
+        // A stopped award animation no longer holds the display.
+        mAnimating = false;
         SaveData();
+    }
+
+    void OnDestroy()
+    {
+        // Start's recording ends with the game.
+        Microphone.End(string.Empty);
     }
 
 	void Update () 
@@ -219,22 +227,23 @@ public class SoundGame : MonoBehaviour
 		yield return new WaitForSeconds(0.5f);
 		ushort itemID = m_ProductionItemIDs[mCurItemIdx];
 		ItemMgr.mInstance.AddItem(itemID, 1);
-		int itemCount = ItemMgr.mInstance.GetItemCnt(itemID);
-		m_ItemCount.text = itemCount.ToString();
-		yield return new WaitForSeconds(0.7f);
-		iTween.ScaleTo(m_ItemCount.gameObject, oldScale, 0.5f);
-		yield return new WaitForSeconds(1f);
-		m_ItemCount.gameObject.SetActive(false);
-        // Leftover turns carry over to the next award.
+        // Leftover turns carry over to the next award. The award is counted with the item, so a
+        // panel closed before the animation ends can't grant it again.
         mCurRotationCount -= mRotationMaxCount[mCurAwardCount];
 		mCurItemIdx += 1;
 		if (mCurItemIdx >= m_ProductionItemIDs.Length)
 		{
 			mCurItemIdx = 0;
 		}
-		mAnimating = false;
 		mCurAwardCount += 1;
         mLastAwardTime = System.DateTime.Now;
+		int itemCount = ItemMgr.mInstance.GetItemCnt(itemID);
+		m_ItemCount.text = itemCount.ToString();
+		yield return new WaitForSeconds(0.7f);
+		iTween.ScaleTo(m_ItemCount.gameObject, oldScale, 0.5f);
+		yield return new WaitForSeconds(1f);
+		m_ItemCount.gameObject.SetActive(false);
+		mAnimating = false;
         CheckGameOnOff();
         UpdateProgressDisplay();
         SaveData();

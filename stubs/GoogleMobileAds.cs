@@ -1,15 +1,23 @@
 // Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api): a request loads at once; showing an ad
 // prints a line; an interstitial closes right after it shows; a rewarded video rewards, then closes.
-// After a show the ad is not loaded until the next LoadAd.
+// After a show the ad is not loaded until the next LoadAd. A test can make requests fail (NoFill).
 using System;
 using UnityEngine;
 
-#pragma warning disable 67 // OnAdFailedToLoad is never raised: every request loads
+#pragma warning disable 67 // BannerView.OnAdFailedToLoad is never raised: every banner request loads
 
 namespace GoogleMobileAds.Api
 {
     public static class MobileAds
     {
+        internal static bool sNoFill;
+
+        // For tests only: whether interstitial and rewarded requests fail to load from now on, as offline.
+        public static void NoFill(bool noFill)
+        {
+            sNoFill = noFill;
+        }
+
         public static void Initialize(string appId)
         {
             Debug.Log("Ad: initialized");
@@ -20,6 +28,7 @@ namespace GoogleMobileAds.Api
         {
             RewardBasedVideoAd.sInstance = null;
             BannerView.AnyShowing = false;
+            sNoFill = false;
         }
     }
 
@@ -93,14 +102,23 @@ namespace GoogleMobileAds.Api
     {
         bool mLoaded;
 
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+
         public bool IsLoaded()
         {
             return mLoaded;
         }
 
-        protected void SetLoaded()
+        // A request: loaded, or with NoFill set a failed load reported to the handlers.
+        protected bool Load()
         {
+            if (MobileAds.sNoFill)
+            {
+                OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+                return false;
+            }
             mLoaded = true;
+            return true;
         }
 
         // True once per load: the show goes ahead and the ad is spent.
@@ -115,7 +133,6 @@ namespace GoogleMobileAds.Api
     public class InterstitialAd : LoadableAd
     {
         public event EventHandler<EventArgs> OnAdClosed;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
         public InterstitialAd(string adUnitId)
         {
@@ -123,7 +140,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            SetLoaded();
+            Load();
         }
 
         public void Show()
@@ -160,7 +177,6 @@ namespace GoogleMobileAds.Api
         }
 
         public event EventHandler<EventArgs> OnAdLoaded;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<EventArgs> OnAdStarted;
         public event EventHandler<Reward> OnAdRewarded;
@@ -169,8 +185,10 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
-            SetLoaded();
-            OnAdLoaded?.Invoke(this, EventArgs.Empty);
+            if (Load())
+            {
+                OnAdLoaded?.Invoke(this, EventArgs.Empty);
+            }
         }
 
         public void Show()

@@ -79,6 +79,23 @@ public class PlayTests
     }
 
     [Fact]
+    public void AQueueLongerThanItsSlotsTakesTheColourLeftAndFiresOn()
+    {
+        // level 1 with seven balls ready, two more than the slots
+        TestGame.Boot("Game");
+        TestGame.Run("wait 1");
+        StaticData.StaticDataMgr.mInstance.mLevelDataMap[1].mShootBallCount = 7;
+        GameLogic.LoadLevelData(1);
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Game");
+        GameMap map = Play(false, "1_4_0 Color Head", "1_5_0 Color Head", "1_1_0 Color Other");
+        string other = map.GetBall("1_1_0").mColorType.ToString();
+        Assert.DoesNotContain("Error", TestGame.Out("tap 360 900", "wait 2"));
+        Assert.All(TestGame.Find<Shooter>().m_ShootingQueue, q => Assert.Equal(other, q.GetComponent<SpriteRenderer>().sprite.name));
+        TestGame.Run("tap 360 900");
+        Assert.NotNull(TestGame.Find<FlyBall>());
+    }
+
+    [Fact]
     public void ChainStopsAtIceAndStoneThenCutOffBallsDrop()
     {
         // the shot lands at 2_4_1 between 1_4_0 and 1_5_0; the ice and the stone each hold a ball

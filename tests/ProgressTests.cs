@@ -18,11 +18,12 @@ public class ProgressTests
         int spins = ItemMgr.mInstance.GetItemCnt(1);
         TestGame.Run("wait 5");
         Assert.Equal("150", game.m_RotationCount.text);
-        // half the loudest level: 55 degrees a second, a turn in 6.5 s, then the award takes 2.7 s
-        TestGame.Run("mic 0.5", "wait 10");
+        // half the loudest level: 55 degrees a second, a turn in 6.5 s, then the award takes 2.7 s;
+        // the item comes 1 s in, and the level map hides the wheel before the award ends
+        TestGame.Run("mic 0.5", "wait 8", "press Menu_Start.OnStartBtn", "wait 2", "press Menu_Level.OnMenuReturnBtn", "wait 10");
         Assert.Equal(spins + 1, ItemMgr.mInstance.GetItemCnt(1));
-        Assert.Equal("51", game.m_RotationCount.text);
-        Assert.Equal(51f / 200f, game.m_Progress.value, 3);
+        Assert.Equal("52", game.m_RotationCount.text);
+        Assert.Equal(52f / 200f, game.m_Progress.value, 3);
         Assert.Same(game.m_ProtuctionItemIcons[1], game.m_ItemIcon.sprite);
         Assert.Equal(1, CryptoPrefs.GetInt("SG:CurAwardCount", 0));
     }

@@ -60,6 +60,26 @@ public class ResultTests
     }
 
     [Fact]
+    public void WithNoLockAheadTheLevelAfterThePassedOneIsPlayable()
+    {
+        TestGame.Boot("Game");
+        TestGame.Run("wait 1");
+        // every level lock open: level 11, next after the passed 10, is held back by none
+        CryptoPrefs.SetBool("Lock:1", true);
+        CryptoPrefs.SetBool("Lock:2", true);
+        GlobalData.sCurLevel = 10;
+        GlobalData.sCurPassedLevel = 10;
+        TestGame.Find<GS_Result>().OnContinueButton();
+        TestGame.Run("wait 3");
+        Assert.Equal(11, GameLogic.sLevelID);
+        GlobalData.Save();
+        TestGame.Boot(restart: true);
+        TestGame.Run("wait 1", "press Menu_Start.OnStartBtn", "wait 2");
+        LevelIcon icon = Host.AllObjects.Select(go => go.GetComponent<LevelIcon>()).First(i => i != null && i.levelNumber == 11);
+        Assert.Equal(1f, icon.GetComponent<SpriteRenderer>().color.a);
+    }
+
+    [Fact]
     public void LoseThenSpinFlingsOffTheWallBallAndPlayGoesOn()
     {
         GameMap map = PlayTests.Play("1_0_0 Color Red", "1_1_0 Color Red", "8_0_4 Color Red");

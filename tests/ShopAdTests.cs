@@ -94,6 +94,33 @@ public class ShopAdTests
     }
 
     [Fact]
+    public void AdsThatFailToLoadAreAskedForAgainAndEachCallbackRunsOnce()
+    {
+        TestGame.Boot();
+        TestGame.Run("wait 2");
+        int rewarded = 0, cancelled = 0, closed = 0;
+        MobileAds.NoFill(true);
+        string o = TestGame.Out(() =>
+        {
+            for (int i = 0; i < 4; ++i)
+            {
+                // offline for two tries: the loaded ads show, then none loads; online again, a try
+                // asks for a new load and the next one shows
+                if (i == 2)
+                {
+                    MobileAds.NoFill(false);
+                }
+                AdManager.ShowAwardedAd(() => rewarded++, () => cancelled++, false);
+                AdManager.ShowInterstitial(() => closed++);
+            }
+        });
+        Assert.Equal(2, rewarded);
+        Assert.Equal(2, cancelled);
+        Assert.Equal(4, closed);
+        Assert.Equal(2, o.Split('\n').Count(l => l.Contains("interstitial shown")));
+    }
+
+    [Fact]
     public void LossShowsInterstitialAndTheAdOfferGivesItems()
     {
         TestGame.Boot("Game");

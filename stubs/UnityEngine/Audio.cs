@@ -52,5 +52,10 @@ namespace UnityEngine
         {
             return new AudioClip("Microphone", lengthSec * frequency, 1, true);
         }
+
+        // Nothing is held here to release: the clip reads the host's level whenever it is read.
+        public static void End(string deviceName)
+        {
+        }
     }
 }
