@@ -5,7 +5,7 @@ using Xunit;
 
 public class MenuTests
 {
-    static LevelIcon Icon(int level)
+    public static LevelIcon Icon(int level)
     {
         foreach (GameObject go in Host.AllObjects)
         {

@@ -75,8 +75,7 @@ public class ResultTests
         GlobalData.Save();
         TestGame.Boot(restart: true);
         TestGame.Run("wait 1", "press Menu_Start.OnStartBtn", "wait 2");
-        LevelIcon icon = Host.AllObjects.Select(go => go.GetComponent<LevelIcon>()).First(i => i != null && i.levelNumber == 11);
-        Assert.Equal(1f, icon.GetComponent<SpriteRenderer>().color.a);
+        Assert.Equal(1f, MenuTests.Icon(11).GetComponent<SpriteRenderer>().color.a);
     }
 
     [Fact]
