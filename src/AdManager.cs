@@ -232,7 +232,7 @@ public class AdmobMgr : IAdMgr
     private InterstitialAd mInterstitialAd; 
     private RewardBasedVideoAd mRewardedVideo; 
     private Action mAwardedAdSuccess;
-    private Action mAwardedAdFailded;
+    private Action mAwardedAdFailed;
     private Action mInterstitialCloseAction;
 
     public void InitAd()
@@ -247,7 +247,7 @@ public class AdmobMgr : IAdMgr
     public void ShowAwardedAd(Action succAction, Action failedAction)
     { 
         mAwardedAdSuccess = succAction;
-        mAwardedAdFailded = failedAction;
+        mAwardedAdFailed = failedAction;
         // When nothing is loaded the failure callback runs at once and a new load is requested,
         // since a failed load asks for none.
         if (!mRewardedVideo.IsLoaded())
@@ -435,16 +435,16 @@ public class AdmobMgr : IAdMgr
     public void HandleRewardBasedVideoClosed(object sender, EventArgs args)
     {
         // The failure callback runs on a close without a reward; a reward clears it first.
-        if (mAwardedAdFailded != null)
+        if (mAwardedAdFailed != null)
         {
-            mAwardedAdFailded();
+            mAwardedAdFailed();
         }
         RequestRewardedVideo();
     }
 
     public void HandleRewardBasedVideoRewarded(object sender, Reward args)
     {
-        mAwardedAdFailded = null;
+        mAwardedAdFailed = null;
         if (mAwardedAdSuccess != null)
         {
             mAwardedAdSuccess();

@@ -12,10 +12,10 @@ public class CenterFish : MonoBehaviour {
 
     [HideInInspector]
     public int mIndex;
-    // Whether the fish is swiming to the center fish area.
-    bool mIsSwiming = false;
-    public bool IsSwiming {
-        get { return mIsSwiming; }
+    // Whether the fish is swimming to the center fish area.
+    bool mIsSwimming = false;
+    public bool IsSwimming {
+        get { return mIsSwimming; }
     }
 
     void Start() {
@@ -32,7 +32,7 @@ public class CenterFish : MonoBehaviour {
     /// finishAction must call StopSwim to restore idling.
     /// </summary>
     public void MoveTo(Transform destTrans, float delay, System.Action finishAction) {
-        mIsSwiming = true;
+        mIsSwimming = true;
 
         foreach (GameObject obj in m_ObjsForSwim)
             obj.SetActive(true);
@@ -122,7 +122,7 @@ public class CenterFish : MonoBehaviour {
         }
 
         // Cleared before the callback so the callback sees the fish as no longer swimming.
-        mIsSwiming = false;
+        mIsSwimming = false;
 
         finishAction();
     }

@@ -61,7 +61,7 @@ public class Fish : MonoBehaviour
         }
     }
 
-    public void Rush(Vector3 dangrousPos)
+    public void Rush(Vector3 dangerousPos)
     {
         if (mRushing)
             return;
@@ -74,7 +74,7 @@ public class Fish : MonoBehaviour
 
         Vector3 escapeToPos = transform.position;
         bool rotateDir = false;
-        if (rushBounds.Contains(dangrousPos))
+        if (rushBounds.Contains(dangerousPos))
         {
             mRushing = true;
             StopCoroutine(mSwimCoroutine);
@@ -82,7 +82,7 @@ public class Fish : MonoBehaviour
             // 2 units the other way.
             if (transform.localScale.x > 0)
             {
-                if (dangrousPos.x > transform.position.x)
+                if (dangerousPos.x > transform.position.x)
                 {
                     rotateDir = true;
                     escapeToPos.x -= 2;
@@ -94,7 +94,7 @@ public class Fish : MonoBehaviour
             }
             else
             {
-                if (dangrousPos.x < transform.position.x)
+                if (dangerousPos.x < transform.position.x)
                 {
                     rotateDir = true;
                     escapeToPos.x += 2;

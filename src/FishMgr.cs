@@ -125,7 +125,7 @@ public class FishMgr : MonoBehaviour {
     /// Slot where the next swimming fish lands: the last slot of the layout the list will have once
     /// it is added. Null once three fish exist.
     /// </summary>
-    Transform GetNextFishCenterTranform() {
+    Transform GetNextFishCenterTransform() {
         if (mFishList.Count == 0)
            return m_CenterFishTrans_1[0];
         
@@ -176,7 +176,7 @@ public class FishMgr : MonoBehaviour {
                 newFish.mIndex = mInstance.mFishList.Count;
 
                 // Read before the Add below, so it is the slot for this new fish's index.
-                Transform destTrans = mInstance.GetNextFishCenterTranform();
+                Transform destTrans = mInstance.GetNextFishCenterTransform();
 
                 // New fish start at the matching star on the score bar, pushed 0.5 in front of the
                 // map centre on z.
@@ -215,12 +215,12 @@ public class FishMgr : MonoBehaviour {
         SoundMgr.PlaySoundEffect("FishInCenter", 1f);
     }
 
-    static public bool HasSwimingFish() {
+    static public bool HasSwimmingFish() {
         if (mInstance == null)
             return false;
 
         foreach (CenterFish fish in mInstance.mFishList) {
-            if (fish.IsSwiming == true)
+            if (fish.IsSwimming == true)
                 return true;
         }
 

@@ -57,7 +57,7 @@ public class GS_Game : LogicStateBase, IFlyBallEventDelegate {
                     mFlyBall = null;
                     // A miss with an empty queue sends punish balls and refills. Otherwise the
                     // queue just advances.
-                    if (Shooter.QueueCount == 0) AddPunishBallsAddFillShooter();
+                    if (Shooter.QueueCount == 0) AddPunishBallsAndFillShooter();
                     else Shooter.PushQueue(0);
                 }
             }
@@ -232,7 +232,7 @@ public class GS_Game : LogicStateBase, IFlyBallEventDelegate {
         return ball;
     }
 
-    //FlyBall ventDelegate
+    //IFlyBallEventDelegate
     public void OnFlyBallHitBall(GameObject hitBall, Vector3 hitDir) {
 
         if (mFlyBall == null) {
@@ -266,7 +266,7 @@ public class GS_Game : LogicStateBase, IFlyBallEventDelegate {
             Debug.Log("Hit ball:" + hitBall.name);
         }
 
-        if (hitBackBall != null) { //แรงสะท้อนกลับ
+        if (hitBackBall != null) { //反作用力
             // Reparenting to the center makes the shake direction measured in the cluster's
             // rotating frame.
             mFlyBall.transform.parent = mMap.GetCenter().transform;
@@ -298,7 +298,7 @@ public class GS_Game : LogicStateBase, IFlyBallEventDelegate {
         SoundMgr.PlaySoundEffect(sfx);
 
         if (hitBallComp.IsIcyBomb) {
-            var nearbyBallIDs = mMap.GetNeibourBalls(hitBallComp.mLayer, hitBallComp.mPhase, hitBallComp.mIndex, false);
+            var nearbyBallIDs = mMap.GetNeighbourBalls(hitBallComp.mLayer, hitBallComp.mPhase, hitBallComp.mIndex, false);
             foreach (var ballID in nearbyBallIDs) {
                 var targetBall = mMap.GetBall(ballID);
                 if (targetBall != null && targetBall.mBallType == EBallType.Color) {
@@ -332,13 +332,13 @@ public class GS_Game : LogicStateBase, IFlyBallEventDelegate {
             mHitBallSfxIndex = 0;
         }
         else {
-            if (Shooter.QueueCount == 0) AddPunishBallsAddFillShooter();
+            if (Shooter.QueueCount == 0) AddPunishBallsAndFillShooter();
             else Shooter.PushQueue(0);
 
-            var bomEffect = EffectCreator.CreateEffect("HitBallNoCombo");
-            EffectCreator.ScaleEffectAccordingToScreenRatio(bomEffect);
-            bomEffect.transform.position = mFlyBall.transform.position;
-            Destroy(bomEffect, 1.0f);
+            var noComboEffect = EffectCreator.CreateEffect("HitBallNoCombo");
+            EffectCreator.ScaleEffectAccordingToScreenRatio(noComboEffect);
+            noComboEffect.transform.position = mFlyBall.transform.position;
+            Destroy(noComboEffect, 1.0f);
             OnNewTurn();
         }
 
@@ -364,7 +364,7 @@ public class GS_Game : LogicStateBase, IFlyBallEventDelegate {
         if (hitWall.name.ToLower().Contains("bottom") || count >= 10) {
             Destroy(mFlyBall.gameObject);
             mFlyBall = null;
-            if (Shooter.QueueCount == 0) AddPunishBallsAddFillShooter();
+            if (Shooter.QueueCount == 0) AddPunishBallsAndFillShooter();
             else Shooter.PushQueue(0);
             OnNewTurn();
         }
@@ -400,7 +400,7 @@ public class GS_Game : LogicStateBase, IFlyBallEventDelegate {
         }
         Destroy(mFlyBall.gameObject);
         mFlyBall = null;
-        if (Shooter.QueueCount == 0) AddPunishBallsAddFillShooter();
+        if (Shooter.QueueCount == 0) AddPunishBallsAndFillShooter();
         else Shooter.PushQueue(0);
 
         OnNewTurn();
@@ -417,31 +417,31 @@ public class GS_Game : LogicStateBase, IFlyBallEventDelegate {
         if (centerBallComp == null) {
             return;
         }
-        var neibourBallIDs = mMap.GetNeibourBalls(centerBall, false);
+        var neighbourBallIDs = mMap.GetNeighbourBalls(centerBall, false);
 
-        foreach (var ballID in neibourBallIDs) {
-            Ball neibourBall = mMap.GetBall(ballID);
-            if (neibourBall == null) continue;
+        foreach (var ballID in neighbourBallIDs) {
+            Ball neighbourBall = mMap.GetBall(ballID);
+            if (neighbourBall == null) continue;
             // Stone and bomb types never join a combo and also stop the chain from spreading past
             // them.
-            if (neibourBall.mBallType == EBallType.Stone) continue;
-            if (neibourBall.mBallType == EBallType.Bomb) continue;
-            if(neibourBall.mBallType == EBallType.IcyBomb) continue;
+            if (neighbourBall.mBallType == EBallType.Stone) continue;
+            if (neighbourBall.mBallType == EBallType.Bomb) continue;
+            if(neighbourBall.mBallType == EBallType.IcyBomb) continue;
             // Ice balls are collected but not expanded through, so ice blocks a chain. There is no
             // Contains check here, so one ice ball reached from several matches can be listed more
             // than once.
-            if (neibourBall.mBallType == EBallType.Ice) {
-                icyBalls.Add(neibourBall);
+            if (neighbourBall.mBallType == EBallType.Ice) {
+                icyBalls.Add(neighbourBall);
                 continue;
             }
 
-            if (neibourBall.mColorType != centerBallComp.mColorType) continue;
+            if (neighbourBall.mColorType != centerBallComp.mColorType) continue;
 
             // The Contains check stops the recursion from revisiting balls. Each same-colored ball
             // is expanded once, so a closed ring of matches does not loop forever.
-            if (!comboBalls.Contains(neibourBall)) {
-                comboBalls.Add(neibourBall);
-                CalculateComboBalls(GameMap.BallID(neibourBall.mLayer, neibourBall.mPhase, neibourBall.mIndex), comboBalls, icyBalls);
+            if (!comboBalls.Contains(neighbourBall)) {
+                comboBalls.Add(neighbourBall);
+                CalculateComboBalls(GameMap.BallID(neighbourBall.mLayer, neighbourBall.mPhase, neighbourBall.mIndex), comboBalls, icyBalls);
             }
         }
     }
@@ -545,7 +545,7 @@ public class GS_Game : LogicStateBase, IFlyBallEventDelegate {
         yield return null;
     }
 
-    private void AddPunishBallsAddFillShooter() {
+    private void AddPunishBallsAndFillShooter() {
         // Only one punish volley may be in flight. A new one is not started until all earlier
         // balls have landed.
         if (mPunishBalls.Count > 0) return;
@@ -623,13 +623,13 @@ public class GS_Game : LogicStateBase, IFlyBallEventDelegate {
             m_UseSpinTip.Show();
     }
 
-    private IEnumerator ShakeBall(Ball ball, Vector3 shakeDirInLocalSpcace) {
+    private IEnumerator ShakeBall(Ball ball, Vector3 shakeDirInLocalSpace) {
 
         var centerObj = mMap.GetCenter().gameObject;
         var ballDestLocalPos = ball.gameObject.transform.localPosition;
         var ballCurPos = ballDestLocalPos;
-        var moveDir = shakeDirInLocalSpcace.normalized;
-        var maxMoveDistance = shakeDirInLocalSpcace.magnitude * 0.5f;
+        var moveDir = shakeDirInLocalSpace.normalized;
+        var maxMoveDistance = shakeDirInLocalSpace.magnitude * 0.5f;
         maxMoveDistance = Math.Max(0.050f, maxMoveDistance);
         float moveSpeed = 4.0f;
         int moveCount = 0;

@@ -340,7 +340,7 @@ public class GS_Result : LogicStateBase
         }
 
         // 统计是否有胜利动画正在执行，如果有则等待动画结束
-        while (FishMgr.HasSwimingFish())
+        while (FishMgr.HasSwimmingFish())
         {
             yield return null;
         }
@@ -419,13 +419,13 @@ public class GS_Result : LogicStateBase
                 
                 // Counting visible stars picks StarDing1 to StarDing3, rising with each star that
                 // arrives.
-                int activeStarConut = 0;
+                int activeStarCount = 0;
                 foreach (GameObject obj in m_Win_Stars)
                 {
                     if (obj.activeInHierarchy)
-                        activeStarConut++;
+                        activeStarCount++;
                 }
-                SoundMgr.PlaySoundEffect("StarDing" + activeStarConut, 0.7f);
+                SoundMgr.PlaySoundEffect("StarDing" + activeStarCount, 0.7f);
 
 
                 GameObject glow2 = EffectCreator.CreateEffect("StarGlow2");
@@ -434,7 +434,7 @@ public class GS_Result : LogicStateBase
         }
 
         // 统计是否有胜利动画正在执行，如果有则等待动画结束
-        while (FishMgr.HasSwimingFish())
+        while (FishMgr.HasSwimmingFish())
         {
             yield return null;
         }

@@ -253,7 +253,7 @@ public class GameMap : MonoBehaviour
 
     // The slot ids around a slot (six, or five in ring 1, whose sixth neighbour is the centre).
     // onlyExisting: true gives only the slots that hold a ball, false every neighbouring slot.
-    public List<string> GetNeibourBalls(int layer, int phase, int index, bool onlyExisting)
+    public List<string> GetNeighbourBalls(int layer, int phase, int index, bool onlyExisting)
     {
         int q = layer * DIRS[phase, 0] + index * DIRS[(phase + 2) % 6, 0];
         int r = layer * DIRS[phase, 1] + index * DIRS[(phase + 2) % 6, 1];
@@ -270,10 +270,10 @@ public class GameMap : MonoBehaviour
         return ids;
     }
 
-    public List<string> GetNeibourBalls(string ballID, bool onlyExisting)
+    public List<string> GetNeighbourBalls(string ballID, bool onlyExisting)
     {
         string[] splits = ballID.Split('_');
-        return GetNeibourBalls(int.Parse(splits[0]), int.Parse(splits[1]), int.Parse(splits[2]), onlyExisting);
+        return GetNeighbourBalls(int.Parse(splits[0]), int.Parse(splits[1]), int.Parse(splits[2]), onlyExisting);
     }
 
     // Balls that no chain of neighbouring balls joins to the centre (ring 1 touches the centre)
@@ -291,7 +291,7 @@ public class GameMap : MonoBehaviour
         }
         while (open.Count > 0)
         {
-            foreach (string id in GetNeibourBalls(open.Dequeue(), true))
+            foreach (string id in GetNeighbourBalls(open.Dequeue(), true))
             {
                 if (linked.Add(id))
                 {
@@ -378,7 +378,7 @@ public class GameMap : MonoBehaviour
             {
                 // puts a colour ball of its colour into a random empty neighbouring slot
                 List<string> emptyIDs = new List<string>();
-                foreach (string id in GetNeibourBalls(ball.mLayer, ball.mPhase, ball.mIndex, false))
+                foreach (string id in GetNeighbourBalls(ball.mLayer, ball.mPhase, ball.mIndex, false))
                 {
                     if (!mBallDic.ContainsKey(id))
                     {

@@ -9,7 +9,7 @@ public class IAPManager : MonoBehaviour
 	public GameObject m_BlackMask;
 
 	/// <summary>
-	/// Keyed by mRefName and filled only with entries whose mChanel equals VersionInfo.mCurChannel;
+	/// Keyed by mRefName and filled only with entries whose mChannel equals VersionInfo.mCurChannel;
 	/// a duplicate ref name within one channel makes Add throw.
 	/// </summary>
 	private Dictionary<string, StaticData.Data.IAPData> mIapDic = new Dictionary<string, StaticData.Data.IAPData>();
@@ -20,7 +20,7 @@ public class IAPManager : MonoBehaviour
 		m_BlackMask.SetActive(false);
 		EventMgr.AddEventHandler("UpdateProductPrice", UpdateProductPrice);
 		// Runs InitIAP 0.1 seconds later instead of inside Start, so mIapDic stays empty until
-		// then and GetIApID and GetIAPData return empty or null during that window.
+		// then and GetIAPID and GetIAPData return empty or null during that window.
 		Invoke("InitIAP", 0.1f);  // necessary to delays for initialization, since we may disable ad through IAP.
 
 	}
@@ -30,7 +30,7 @@ public class IAPManager : MonoBehaviour
 		foreach (KeyValuePair<ushort, StaticData.Data.IAPData> itr in StaticData.StaticDataMgr.mInstance.mIAPDataMap)
 		{
 			StaticData.Data.IAPData iapData = itr.Value;
-			if (iapData.mChanel != VersionInfo.mCurChannel)
+			if (iapData.mChannel != VersionInfo.mCurChannel)
 				continue;
 			
 			mIapDic.Add(iapData.mRefName, iapData);
@@ -38,7 +38,7 @@ public class IAPManager : MonoBehaviour
 		}
 	}
 
-	public static string GetIApID(string refName)
+	public static string GetIAPID(string refName)
 	{
 		if (mInstance == null)
 			return string.Empty;
@@ -96,7 +96,7 @@ public class IAPManager : MonoBehaviour
 		IOSIAPPluginUtil.PLBuy(iapID);
 	}
 
-	// A shop item has been successfuly purchased
+	// A shop item has been successfully purchased
 	public void OnIAPSucceeded(string iapID)
 	{
 		m_BlackMask.SetActive(false);

@@ -89,7 +89,7 @@ public class ScoreBar : MonoBehaviour
 
     private void _SetBallCount(int ballCount)
     {
-        int oldBalLCount = mCurBallCount;
+        int oldBallCount = mCurBallCount;
         mCurBallCount = ballCount;
         // Index 0 is skipped here, so the first star keeps its default colour and never plays the
         // pass effect.
@@ -105,7 +105,7 @@ public class ScoreBar : MonoBehaviour
 
                 // The effect fires only on the call where the count drops from above the threshold
                 // to at or below it, so each star plays it once per crossing.
-                if (oldBalLCount > GameLogic.mInstance.mStarBallCount[i])
+                if (oldBallCount > GameLogic.mInstance.mStarBallCount[i])
                 {
                     GameObject effect = Instantiate(m_ScorePassStarEffectPrefab);
                     // Moved one unit toward the camera so the effect draws in front of the star.

@@ -307,7 +307,7 @@ public class Shooter : MonoBehaviour {
             yield return new WaitForSeconds(0.05f);
         }
 
-        // check unexist ball color
+        // check for ball colours no longer on the map
         if (colorList.Count > 0)
         {
             // Balls whose colour has disappeared from the map are recoloured: they dip down, swap

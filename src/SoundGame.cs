@@ -29,9 +29,9 @@ public class SoundGame : MonoBehaviour
 	private int mCurItemIdx;
 	private bool mAnimating;
 	private float mSpeedDelta;
-	private AudioClip mRecorededClip;
+	private AudioClip mRecordedClip;
 	private float mCheckAudioTime;
-	private float mMaxSoundVolum = 1f;
+	private float mMaxSoundVolume = 1f;
     private float mCurVolumeProgress;
     private int mMaxAwardCountPerDay = 3;
     private int mCurAwardCount;
@@ -41,7 +41,7 @@ public class SoundGame : MonoBehaviour
     void Start () 
 	{
 		// Records from the default device into a looping one-second clip at 44.1 kHz.
-		mRecorededClip = Microphone.Start(string.Empty, true, 1, 44100);
+		mRecordedClip = Microphone.Start(string.Empty, true, 1, 44100);
 	}
 	
 	void OnEnable () 
@@ -157,10 +157,10 @@ public class SoundGame : MonoBehaviour
 		{
 			// Samples are read every 0.2 seconds instead of every frame.
 			mCheckAudioTime = 0.2f;
-			if( mRecorededClip != null )
+			if( mRecordedClip != null )
 			{
-				float[] samples = new float[mRecorededClip.samples * mRecorededClip.channels];
-				if( mRecorededClip.GetData(samples, 0))
+				float[] samples = new float[mRecordedClip.samples * mRecordedClip.channels];
+				if( mRecordedClip.GetData(samples, 0))
 				{
 					float curMaxFrequency = 0;
 					for (int i = 0; i < samples.Length; i++)
@@ -172,12 +172,12 @@ public class SoundGame : MonoBehaviour
 						}
 						// The peak only grows, from 1, so volume is measured against the loudest
 						// sample seen.
-						if (fTmp > mMaxSoundVolum)
+						if (fTmp > mMaxSoundVolume)
 						{
-							mMaxSoundVolum = fTmp;
+							mMaxSoundVolume = fTmp;
 						}
 					}
-					mCurVolumeProgress = Mathf.Min(1, curMaxFrequency / mMaxSoundVolum);
+					mCurVolumeProgress = Mathf.Min(1, curMaxFrequency / mMaxSoundVolume);
 				}
 			}
 		}

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// </summary>
 public static class VersionInfo
 {
-    // Compared with IAPData.mChanel to pick this channel's products.
+    // Compared with IAPData.mChannel to pick this channel's products.
     public static string mCurChannel = "Default";
 
     private static Dictionary<string, ChannelInfo> mChannelInfoDic = new Dictionary<string, ChannelInfo>

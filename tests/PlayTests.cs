@@ -119,7 +119,7 @@ public class PlayTests
         Assert.NotEqual(other, map.GetBall("1_0_0").mColorType);
         Assert.Contains(map.GetBall("1_0_0").mColorType, new EColorType[] { EColorType.Yellow, EColorType.Green });
         KeyValuePair<string, Ball> split = map.mBallDic.Single(k => k.Key != "1_4_0" && k.Value.mColorType == EColorType.Yellow && k.Value.mBallType == EBallType.Color);
-        Assert.Contains(split.Key, map.GetNeibourBalls("1_1_0", false));
+        Assert.Contains(split.Key, map.GetNeighbourBalls("1_1_0", false));
         map.DeleteBall(split.Value, false);
         Assert.Equal("1_0_0 Change 1_1_0 Split 1_2_0 Color 1_3_0 Ice 1_4_0 Color 1_5_0 Ice 2_4_1 Ice", Balls(map));
     }

@@ -49,11 +49,11 @@ public class RuleTests
         {
             List<Ball> near = map.mBallDic.Values.Where(b => Mathf.Abs((b.transform.position - ball.transform.position).magnitude - GameMap.BallDiameter) < 0.01f).ToList();
             Assert.Equal(ball.mLayer == 1 ? 5 : 6, near.Count);
-            Assert.Equal(Ids(near), string.Join(" ", map.GetNeibourBalls(ball.mLayer, ball.mPhase, ball.mIndex, false).OrderBy(s => s)));
+            Assert.Equal(Ids(near), string.Join(" ", map.GetNeighbourBalls(ball.mLayer, ball.mPhase, ball.mIndex, false).OrderBy(s => s)));
         }
         map.DeleteBall(map.GetBall("2_0_0"), false);
-        Assert.Equal("1_1_0 1_5_0 2_0_1 2_5_1", string.Join(" ", map.GetNeibourBalls("1_0_0", true).OrderBy(s => s)));
-        Assert.Contains("2_0_0", map.GetNeibourBalls("1_0_0", false));
+        Assert.Equal("1_1_0 1_5_0 2_0_1 2_5_1", string.Join(" ", map.GetNeighbourBalls("1_0_0", true).OrderBy(s => s)));
+        Assert.Contains("2_0_0", map.GetNeighbourBalls("1_0_0", false));
     }
 
     [Fact]

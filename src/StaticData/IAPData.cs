@@ -6,7 +6,7 @@ namespace StaticData.Data
         public string mIAPID;
         // Name the shop buttons use.
         public string mRefName;
-        public string mChanel;
+        public string mChannel;
         public float mPrice;
         // Item id and count that AddGameItem grants.
         public ushort mParamID;

@@ -77,7 +77,7 @@ namespace StaticData
                 IAPData data = new IAPData();
                 data.mIAPID = row.GetAttribute("IAPID");
                 data.mRefName = row.GetAttribute("RefName");
-                data.mChanel = row.GetAttribute("Chanel");
+                data.mChannel = row.GetAttribute("Channel");
                 data.mPrice = GetFloat(row, "Price");
                 data.mParamID = ushort.Parse(row.GetAttribute("ParamID"));
                 data.mParamCount = GetInt(row, "ParamCount");
