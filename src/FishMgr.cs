@@ -47,31 +47,31 @@ public class FishMgr : MonoBehaviour {
     }
 
     void Init() {
-        Transform pos_1 = mMapCenter.transform.Find("FishPos_1");
+        Transform fishPos = mMapCenter.transform.Find("FishPos_1");
         // Slots are detached from the map centre so they stay put in world space whatever the
         // centre does later.
-        pos_1.parent = null;
-        m_CenterFishTrans_1[0] = pos_1;
+        fishPos.parent = null;
+        m_CenterFishTrans_1[0] = fishPos;
 
-        pos_1 = mMapCenter.transform.Find("FishPos_2_1");
-        pos_1.parent = null;
-        m_CenterFishTrans_2[0] = pos_1;
+        fishPos = mMapCenter.transform.Find("FishPos_2_1");
+        fishPos.parent = null;
+        m_CenterFishTrans_2[0] = fishPos;
 
-        pos_1 = mMapCenter.transform.Find("FishPos_2_2");
-        pos_1.parent = null;
-        m_CenterFishTrans_2[1] = pos_1;
+        fishPos = mMapCenter.transform.Find("FishPos_2_2");
+        fishPos.parent = null;
+        m_CenterFishTrans_2[1] = fishPos;
         
-        pos_1 = mMapCenter.transform.Find("FishPos_3_1");
-        pos_1.parent = null;
-        m_CenterFishTrans_3[0] = pos_1;
+        fishPos = mMapCenter.transform.Find("FishPos_3_1");
+        fishPos.parent = null;
+        m_CenterFishTrans_3[0] = fishPos;
 
-        pos_1 = mMapCenter.transform.Find("FishPos_3_2");
-        pos_1.parent = null;
-        m_CenterFishTrans_3[1] = pos_1;
+        fishPos = mMapCenter.transform.Find("FishPos_3_2");
+        fishPos.parent = null;
+        m_CenterFishTrans_3[1] = fishPos;
 
-        pos_1 = mMapCenter.transform.Find("FishPos_3_3");
-        pos_1.parent = null;
-        m_CenterFishTrans_3[2] = pos_1;   
+        fishPos = mMapCenter.transform.Find("FishPos_3_3");
+        fishPos.parent = null;
+        m_CenterFishTrans_3[2] = fishPos;   
 
         // A reloaded map drops all old fish and starts again from a single one.
         if (mFishList.Count > 0) {

@@ -45,9 +45,9 @@ public class LevelIcon : MonoBehaviour
 		    Debug.LogError("Level btn's parent must be with a name like 'Route_X' where X is greater than 0");
 		    return;
 	    }
-	    string[] tt = this.transform.parent.name.Split("_".ToCharArray());
+	    string[] splitString = this.transform.parent.name.Split("_".ToCharArray());
 	    
-	    int routeIndex = int.Parse(tt[1]);
+	    int routeIndex = int.Parse(splitString[1]);
 	    // Converts to a global level number, e.g. with 20 levels per route, Route_3 and Level_5
 	    // give 2*20+5 = 45.
 	    levelNumber = (routeIndex-1) * GlobalDefine.LEVEL_PER_ROUTE  + levelNumber;

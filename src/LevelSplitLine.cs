@@ -24,15 +24,15 @@ public class LevelSplitLine : MonoBehaviour
 		// The parent's name must hold a number after its first underscore, read as the route
 		// index. Example: "Route_2" gives 2.
 		string[] splitString = transform.parent.name.Split("_".ToCharArray());
-		int routeIDxx = int.Parse(splitString[1]);
-		mNextLevelNumber = routeIDxx * 10 + 1;
-		ushort nRoutNumber = (ushort)(routeIDxx * 10);
-		StaticData.Data.LockData nextLockData = UnlockMgr.GetNextLevelLockData(nRoutNumber, 10000);
+		int routeIndex = int.Parse(splitString[1]);
+		mNextLevelNumber = routeIndex * 10 + 1;
+		ushort routeLastLevel = (ushort)(routeIndex * 10);
+		StaticData.Data.LockData nextLockData = UnlockMgr.GetNextLevelLockData(routeLastLevel, 10000);
 		if( nextLockData != null )
 		{
 			// The next lock lies beyond this route's ten levels, so this line has no star gate to
 			// show.
-			if (nextLockData.mLockParam1 > nRoutNumber + 10)
+			if (nextLockData.mLockParam1 > routeLastLevel + 10)
 			{
 				m_StarCountText.gameObject.SetActive(false);
 				m_Tip_En.SetActive(false);

@@ -167,17 +167,17 @@ public class MapEditor : MonoBehaviour {
                 SaveSnapshot();
 
                 string[] separators = { "_" };
-                // The slot id is "layer_horizon_vertical"; int.Parse throws if GetBallIDByPosition
+                // The slot id is "layer_phase_index"; int.Parse throws if GetBallIDByPosition
                 // ever returns another shape.
                 string[] split = ballid.Split(separators[0].ToCharArray());
                 int layer = int.Parse(split[0]);
-                int horizon = int.Parse(split[1]);
-                int vertical = int.Parse(split[2]);
+                int phase = int.Parse(split[1]);
+                int index = int.Parse(split[2]);
 
                 EBallType balltype = mHoldingNewBall.GetComponent<Ball>().mBallType;
                 EColorType colortype = mHoldingNewBall.GetComponent<Ball>().mColorType;
 
-                mMap.CreateANewBall(balltype, colortype, layer, horizon, vertical);
+                mMap.CreateANewBall(balltype, colortype, layer, phase, index);
                 UpdateColorCount();
             }
 
@@ -492,8 +492,8 @@ public class MapEditor : MonoBehaviour {
             return;
         }
 
-        UnityEngine.Object sp = Resources.Load("BallPrefabs/Ball");
-        mHoldingNewBall = Instantiate(sp) as GameObject;
+        UnityEngine.Object ballPrefab = Resources.Load("BallPrefabs/Ball");
+        mHoldingNewBall = Instantiate(ballPrefab) as GameObject;
         mHoldingNewBall.name = "HoldingBall";
         Vector3 pos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         pos.z = -0.1f;
@@ -512,14 +512,14 @@ public class MapEditor : MonoBehaviour {
         // Needs both mMap and mCurLevelData set; every caller runs after a map was opened or
         // created.
         int count = mMap.GetBallsColorCount();
-        int count1 = mCurLevelData.mBallColorCount;
+        int tableColorCount = mCurLevelData.mBallColorCount;
 
         // The count turns red only when the map uses more colours than the data table allows;
         // fewer is shown normally.
-        if (count > count1) {
-            m_CurColorCount.text = "当前颜色数量:<color=red> " + count.ToString() + "</color>  数据表填写颜色数量：" + count1;
+        if (count > tableColorCount) {
+            m_CurColorCount.text = "当前颜色数量:<color=red> " + count.ToString() + "</color>  数据表填写颜色数量：" + tableColorCount;
         } else {
-            m_CurColorCount.text = "当前颜色数量: " + count.ToString() + "  数据表填写颜色数量：" + count1;
+            m_CurColorCount.text = "当前颜色数量: " + count.ToString() + "  数据表填写颜色数量：" + tableColorCount;
         }
     }
 
