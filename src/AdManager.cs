@@ -161,8 +161,8 @@ public class AdManager : MonoBehaviour
 
     public void OnPlayAwardedAdSuccAddBonusItem()
     {
-        ItemMgr.mInstance.AddItem((byte)ItemId.Spin, 1);
-        ItemMgr.mInstance.AddItem((byte)ItemId.Laser, 1);
+        ItemMgr.mInstance.AddItem(ItemId.Spin, 1);
+        ItemMgr.mInstance.AddItem(ItemId.Laser, 1);
 
         EventMgr.FireEvent("IapSuccess",string.Empty);
 

@@ -65,7 +65,7 @@ public class GS_Game : LogicStateBase, IFlyBallEventDelegate {
     }
 
     public override void OnStateEnter(string param) {
-        if (param == ("UseSpinToContinue"))
+        if (param == "UseSpinToContinue")
             UseSpinToContinue();
         else {
             LoadMap();
@@ -563,10 +563,9 @@ public class GS_Game : LogicStateBase, IFlyBallEventDelegate {
                 Ray ray = new Ray(mMap.GetCenter().transform.position, dir);
                 RaycastHit hitInfo;
                 if (Physics.Raycast(ray, out hitInfo, 1000, LayerMask.GetMask("Wall"))) {
-                    Vector3 pos = Vector3.zero;
                     // The spawn point is 90% of the way from the center to the wall hit, and the
                     // ball flies back toward the center.
-                    pos = ray.origin + ray.direction.normalized * hitInfo.distance * 0.9f;
+                    Vector3 pos = ray.origin + ray.direction.normalized * hitInfo.distance * 0.9f;
                     Vector3 flyDir = -ray.direction.normalized;
 
                     var ball = CreateABallObj(EBallType.Color, ballColor, pos, "PunishBall");
@@ -667,10 +666,10 @@ public class GS_Game : LogicStateBase, IFlyBallEventDelegate {
 
             int oldLevelStars = GlobalData.GetLevelStars(GameLogic.sLevelID);
             // Stored stars never decrease and keep the best result for the level.
-            GlobalData.SetLevelStars(GameLogic.sLevelID, Mathf.Max(oldLevelStars, (int)GameLogic.mInstance.mCurStar));
+            GlobalData.SetLevelStars(GameLogic.sLevelID, Mathf.Max(oldLevelStars, GameLogic.mInstance.mCurStar));
 
             //openNextLevel
-            GlobalData.sCurPassedLevel = Mathf.Max((int)GlobalData.sCurLevel, GlobalData.sCurPassedLevel);
+            GlobalData.sCurPassedLevel = Mathf.Max(GlobalData.sCurLevel, GlobalData.sCurPassedLevel);
 
             //奖励道具
             GameLogic.mInstance.mAwardItemID = 0;
@@ -684,12 +683,12 @@ public class GS_Game : LogicStateBase, IFlyBallEventDelegate {
                     GameLogic.mInstance.mAwardItemCount = 2;
                 else
                     GameLogic.mInstance.mAwardItemCount = 1;
-                ItemMgr.mInstance.AddItem(awardItemID, (ushort)GameLogic.mInstance.mAwardItemCount);
+                ItemMgr.mInstance.AddItem(awardItemID, GameLogic.mInstance.mAwardItemCount);
                 UmengMgr.Bonus(ItemMgr.GetItemNameForAnalyze(awardItemID), GameLogic.mInstance.mAwardItemCount, 0, 1);
             }
 
             //分数记录
-            bool bNewHighScore = GlobalData.UpdateLevelScore(GameLogic.sLevelID, (int)GameLogic.mInstance.mCurStar
+            bool bNewHighScore = GlobalData.UpdateLevelScore(GameLogic.sLevelID, GameLogic.mInstance.mCurStar
                                                              , GameLogic.mInstance.mComplimentCount[(int)EComplimentCount.ThreeTime]
                                                              , GameLogic.mInstance.mComplimentCount[(int)EComplimentCount.TwoTime]
                                                              , GameLogic.mInstance.mComplimentCount[(int)EComplimentCount.OneTime]);

@@ -163,7 +163,7 @@ public class IAPManager : MonoBehaviour
 			StaticData.Data.IAPData iapData = GetIAPDataByID(iapID);
 			if (iapData != null)
 			{
-				iapData.mPrice = (float)price;
+				iapData.mPrice = price;
 				EventMgr.FireEvent("ItemPriceUpdated", null);
 			}
 			else

@@ -237,8 +237,8 @@ public class ItemMgr : MonoBehaviour
         string itemData = CryptoPrefs.GetString("ItemData", string.Empty);
         if (itemData == string.Empty)
         {
-        	AddItem((ushort)ItemId.Spin, 3);
-            AddItem((ushort)ItemId.Laser, 3);
+        	AddItem(ItemId.Spin, 3);
+            AddItem(ItemId.Laser, 3);
             return;
         }
         // Format is "id,count" pairs joined by "|", e.g. "1,3|2,5"; empty segments are skipped and

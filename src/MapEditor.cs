@@ -166,10 +166,9 @@ public class MapEditor : MonoBehaviour {
                 // 记录快照
                 SaveSnapshot();
 
-                string[] separators = { "_" };
                 // The slot id is "layer_phase_index"; int.Parse throws if GetBallIDByPosition
                 // ever returns another shape.
-                string[] split = ballid.Split(separators[0].ToCharArray());
+                string[] split = ballid.Split("_".ToCharArray());
                 int layer = int.Parse(split[0]);
                 int phase = int.Parse(split[1]);
                 int index = int.Parse(split[2]);
@@ -295,7 +294,7 @@ public class MapEditor : MonoBehaviour {
 
         GameObject gmObj = new GameObject("GameMap");
         gmObj.transform.position = Vector3.zero;
-        mMap = gmObj.AddComponent<GameMap>() as GameMap;
+        mMap = gmObj.AddComponent<GameMap>();
         mMap.InitEmptyMap(mapName, Vector3.zero);
 
         UpdateColorCount();
