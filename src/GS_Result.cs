@@ -157,7 +157,7 @@ public class GS_Result : LogicStateBase
             iTween.MoveTo(m_Lose_Tip1_HitBomb, toPos, 0.5f);
         }
 
-        bool canUseSpin = !ItemMgr.mInstance.IsItemUseCountCurLevelReachedLimitation(1);
+        bool canUseSpin = !ItemMgr.mInstance.IsItemUseCountCurLevelReachedLimitation(ItemId.Spin);
 
 
         Vector3 toPos1 = m_Lose_UseItemTip.transform.position;
@@ -187,9 +187,9 @@ public class GS_Result : LogicStateBase
 
         if (canUseSpin)
         {
-            // Item 1 is the spin item: owning one offers it directly, otherwise a purchase is
+            // Owning a spin item offers it directly, otherwise a purchase is
             // offered when IAP is enabled, or an ad when it is not.
-            int cnt = ItemMgr.mInstance.GetItemCnt(1);
+            int cnt = ItemMgr.mInstance.GetItemCnt(ItemId.Spin);
             if (cnt > 0)
             {
                 m_Lose_UseSpinItemUI.SetActive(true);
@@ -232,7 +232,7 @@ public class GS_Result : LogicStateBase
         if (m_LoseUI.activeInHierarchy)
         {
             // Lose
-            int cnt = ItemMgr.mInstance.GetItemCnt(1);
+            int cnt = ItemMgr.mInstance.GetItemCnt(ItemId.Spin);
             if (cnt > 0)
             {
                 m_Lose_UseSpinItemUI.SetActive(true);

@@ -230,8 +230,8 @@ public class LevelScroller : MonoBehaviour
 		Debug.Log("Scroll to level:" + toLevel);
 		if (toLevel > 0)
 		{
-			int routeIdx = toLevel / 10 + 1;
-			int levelIdx = toLevel % 10 + 1;
+			int routeIdx = toLevel / GlobalDefine.LEVEL_PER_ROUTE + 1;
+			int levelIdx = toLevel % GlobalDefine.LEVEL_PER_ROUTE + 1;
 			Transform routeObj = m_LevelIconRoot.transform.Find("Route_" + routeIdx);
 			if (routeObj == null)
 			{

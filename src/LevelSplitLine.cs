@@ -25,14 +25,14 @@ public class LevelSplitLine : MonoBehaviour
 		// index. Example: "Route_2" gives 2.
 		string[] splitString = transform.parent.name.Split("_".ToCharArray());
 		int routeIndex = int.Parse(splitString[1]);
-		mNextLevelNumber = routeIndex * 10 + 1;
-		ushort routeLastLevel = (ushort)(routeIndex * 10);
+		mNextLevelNumber = routeIndex * GlobalDefine.LEVEL_PER_ROUTE + 1;
+		ushort routeLastLevel = (ushort)(routeIndex * GlobalDefine.LEVEL_PER_ROUTE);
 		StaticData.Data.LockData nextLockData = UnlockMgr.GetNextLevelLockData(routeLastLevel, 10000);
 		if( nextLockData != null )
 		{
 			// The next lock lies beyond this route's ten levels, so this line has no star gate to
 			// show.
-			if (nextLockData.mLockParam1 > routeLastLevel + 10)
+			if (nextLockData.mLockParam1 > routeLastLevel + GlobalDefine.LEVEL_PER_ROUTE)
 			{
 				m_StarCountText.gameObject.SetActive(false);
 				m_Tip_En.SetActive(false);
