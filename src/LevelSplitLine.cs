@@ -30,7 +30,7 @@ public class LevelSplitLine : MonoBehaviour
 		StaticData.Data.LockData nextLockData = UnlockMgr.GetNextLevelLockData(routeLastLevel, 10000);
 		if( nextLockData != null )
 		{
-			// The next lock lies beyond this route's ten levels, so this line has no star gate to
+			// The next lock lies beyond the next route's levels, so this line has no star gate to
 			// show.
 			if (nextLockData.mLockParam1 > routeLastLevel + GlobalDefine.LEVEL_PER_ROUTE)
 			{
